@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Threading;
 using System.Resources;
-using VALSAFEN.DebugIO;
 
 namespace VideoMizer2
 {

@@ -2,6 +2,8 @@ using Ralbevel;
 using System;
 namespace VideoMizer2
 {
+    public delegate void MediaConverterStartEventHandler(object sender, MediaConverterStartEventArgs e);
+
     /// <summary>
     /// Gets raised on Start
     /// </summary>
@@ -16,6 +18,8 @@ namespace VideoMizer2
 
         }
     }
+    public delegate void MediaConverterStopEventHandler(object sender, MediaConverterStopEventArgs e);
+
     /// <summary>
     /// Gets raised on Stop
     /// </summary>
@@ -49,6 +53,8 @@ namespace VideoMizer2
 
 
     }
+    public delegate void MediaConverterProgressEventHandler(object sender, MediaConverterProgressEventArgs e);
+
     /// <summary>
     /// Gets raised on progress
     /// </summary>
@@ -116,6 +122,8 @@ namespace VideoMizer2
             }
         }
     }
+    public delegate void MediaConverterErrorEventHandler(object sender, MediaConverterErrorEventArgs e);
+
     /// <summary>
     /// Gets raised on error
     /// </summary>
