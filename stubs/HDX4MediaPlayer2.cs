@@ -12,7 +12,13 @@ namespace HDX4MediaPlayer2
         public event OnPauseEventHandler OnPause;
 
         private string sLink;
+        private int hVideoWindow;
         private double dPosition;
+
+        public void SetVideoWindow(int hWnd)
+        {
+            hVideoWindow = hWnd;
+        }
 
         public void Open(string link)
         {

@@ -618,7 +618,7 @@ namespace VideoMizer2
             {
                 if (g_sServiceUrl.StartsWith("http") || g_sServiceUrl.StartsWith("ftp"))
                 {
-                    wndNotifierService wndNotifierService = new wndNotifierService(g_sServiceUrl);
+                    ServiceWindow wndNotifierService = new ServiceWindow(g_sServiceUrl);
                     wndNotifierService.Show();
                 }
             }
@@ -699,7 +699,7 @@ namespace VideoMizer2
         /// </summary>
         private void mainMenu_OpenRoot_Click(object sender, RoutedEventArgs e)
         {
-            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_VIDEOFILES)
+            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 if (ucConvertVideo.listViewVideoFiles.IsVisible)
                 {
@@ -718,7 +718,7 @@ namespace VideoMizer2
 
         private void mainMenu_Select_Click(object sender, RoutedEventArgs e)
         {
-            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_VIDEOFILES)
+            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 if (ucConvertVideo.listViewVideoFiles.IsVisible)
                 {
@@ -736,7 +736,7 @@ namespace VideoMizer2
         }
         private void mainMenu_Unselect_Click(object sender, RoutedEventArgs e)
         {
-            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_VIDEOFILES)
+            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 if (ucConvertVideo.listViewVideoFiles.IsVisible)
                 {
@@ -755,7 +755,7 @@ namespace VideoMizer2
 
         private void mainMenu_SelectAll_Click(object sender, RoutedEventArgs e)
         {
-            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_VIDEOFILES)
+            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 if (ucConvertVideo.listViewVideoFiles.IsVisible)
                 {
@@ -773,7 +773,7 @@ namespace VideoMizer2
         }
         private void mainMenu_UnselectALL_Click(object sender, RoutedEventArgs e)
         {
-            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_VIDEOFILES)
+            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 if (ucConvertVideo.listViewVideoFiles.IsVisible)
                 {
@@ -792,7 +792,7 @@ namespace VideoMizer2
 
         private void mainMenu_RemoveFile_Click(object sender, RoutedEventArgs e)
         {
-            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_VIDEOFILES)
+            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 if (ucConvertVideo.listViewVideoFiles.IsVisible)
                 {
@@ -807,7 +807,7 @@ namespace VideoMizer2
 
         private void mainMenu_RemoveAll_Click(object sender, RoutedEventArgs e)
         {
-            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_VIDEOFILES)
+            if (ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 if (ucConvertVideo.listViewVideoFiles.IsVisible)
                 {

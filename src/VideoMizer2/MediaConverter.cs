@@ -105,6 +105,10 @@ namespace VideoMizer2
             // Calling this again swaps in a new encoder object, and jobs queued on the old one are
             // no longer reachable through Run.
             oBatchEncoder = new HDX4MediaConverter2.CHDX4MediaConverterImpl();
+            oBatchEncoder.OnStart += new HDX4MediaConverter2.OnStartEventHandler(OnBatchEncoderStart);
+            oBatchEncoder.OnStop += new HDX4MediaConverter2.OnStopEventHandler(OnBatchEncoderStop);
+            oBatchEncoder.OnProgress += new HDX4MediaConverter2.OnProgressEventHandler(OnBatchEncoderProgress);
+            oBatchEncoder.OnError += new HDX4MediaConverter2.OnErrorEventHandler(OnBatchEncoderError);
         }
 
         /// <summary>

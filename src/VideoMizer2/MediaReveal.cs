@@ -125,7 +125,8 @@ namespace VideoMizer2
 		~MediaReveal()
 		{
 			// correctly release the object
-			System.Runtime.InteropServices.Marshal.ReleaseComObject(oMediaReveal);
+			if (oMediaReveal != null)
+				System.Runtime.InteropServices.Marshal.ReleaseComObject(oMediaReveal);
 		}
 
         #region Metoden

@@ -148,8 +148,22 @@ namespace VideoMizer2
         {
         }
 
+        /// <summary>
+        /// Creates the player; the preview player adds the filters and the sound.
+        /// </summary>
+        public void InitMiniPlayer(bool bPreviewPlayer)
+        {
+            this.bPreviewPlayer = bPreviewPlayer;
+            oPlayer = new HDX4MediaPlayer2.HDX4MediaPlayer2Impl();
+            oPlayer.OnStart += new HDX4MediaPlayer2.OnStartEventHandler(player_OnStart);
+            oPlayer.OnPause += new HDX4MediaPlayer2.OnPauseEventHandler(player_OnPause);
+        }
+
         private void CreatePlayerWindow()
         {
+            // The player draws into the hosted picture box.
+            picBoxHwnd = picBox.Handle;
+            oPlayer.SetVideoWindow(picBoxHwnd.ToInt32());
         }
 
         /// <summary>
@@ -610,7 +624,7 @@ namespace VideoMizer2
                 double playDuration = 0;
                 oPlayer.GetPlayDuration(out playDuration);
 
-                if (!bPreviewPlayer)
+                if (bPreviewPlayer)
                 {
                     mainWindow.ucConvertVideo.playerSlider.Minimum = 0;
                     mainWindow.ucConvertVideo.playerSlider.Maximum = playDuration;

@@ -324,7 +324,7 @@ namespace VideoMizer2
                     string stABR = collABR[i].Value;
 
                     osARBvalues[i] = Convert.ToInt32(stABR, 10);
-                    comboAudioBitrate.Items.Add(osARBvalues[i]);
+                    comboAudioBitrate.Items.Add(new ComboBoxItem { Content = osARBvalues[i] });
                 }
 
                 comboAudioBitrate.SelectedIndex = 0;

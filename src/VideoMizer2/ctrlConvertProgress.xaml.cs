@@ -120,7 +120,7 @@ namespace VideoMizer2
             iCurrentPass = 0;
             bConverting = true;
             bConvertCanceled = false;
-            if (mainWindow.ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE_OPEN)
+            if (mainWindow.ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 int i;
                 // The selected count is taken before the first item starts, so the "n / total"
@@ -171,7 +171,7 @@ namespace VideoMizer2
             mainWindow.ucConvertVideo.btnStabilizeCancel.Visibility = Visibility.Visible;
             mainWindow.ucConvertVideo.progStabilize.Value = 0.0;
 
-            if (mainWindow.ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE_OPEN)
+            if (mainWindow.ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 // A preview uses only the item currently loaded in the editor, not the selection.
                 VideoFileListData.VideoFileListItem curitem = (VideoFileListData.VideoFileListItem)mainWindow.ucConvertVideo.curLoadedVideoItem;
@@ -498,7 +498,7 @@ namespace VideoMizer2
 
                 iSelectedCur++;
                 iClipCount++;
-                iClipDuration += (int)curitem.lDuration;
+                iClipDuration += (int)(curitem.lDuration / 10000000);
 
                 txtInfoFile.Text = "...";
                 txtInfoFormat.Text = curitem.CutString;
@@ -925,7 +925,7 @@ namespace VideoMizer2
             if (bConvertCanceled == false)
             {
                 //update datetime
-                if (mainWindow.ucSettings.checkBoxKeepDate.IsChecked == true && mainWindow.ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE_OPEN)
+                if (mainWindow.ucSettings.checkBoxKeepDate.IsChecked == true && mainWindow.ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
                 {
                     try
                     {
@@ -965,7 +965,7 @@ namespace VideoMizer2
             // The date copy above relies on that.
             iCurConvertIndex++;
 
-            if (mainWindow.ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE_OPEN)
+            if (mainWindow.ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
                 ConvertFileList();
             else
                 ConvertDVDList();

@@ -13,10 +13,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Interop;
 
-using EM.RegSys;
-using HDX4.MediaConverter2;
-using HDX4.MediaRevealLib;
-using HDX4.MediaPlayer2;
 using VideoExplorer;
 using System.Diagnostics;
 
@@ -148,6 +144,17 @@ namespace VideoMizer2
         {
 
         }
+		private bool IntToBool(int i)
+		{
+			if (i == 0) return false;
+			return true;
+		}
+
+		private int BoolToInt(bool b)
+		{
+			if (b == false) return 0;
+			return 1;
+		}
 		#endregion SETTINGS
 
 		// OUTPUT ESTIMATION
@@ -419,6 +426,55 @@ namespace VideoMizer2
 
 			itemLoaderCurFileIndex = 0;
 			LoadItems();
+		}
+
+		public void btnOpenVideoDVD_Click(object sender, RoutedEventArgs e)
+		{
+			// Configure open file dialog box for a DVD's VIDEO_TS.IFO or an ISO image
+			Microsoft.Win32.OpenFileDialog dlg = new Microsoft.Win32.OpenFileDialog();
+			dlg.Filter = "VIDEO_TS.IFO, *.iso|VIDEO_TS.IFO;*.iso|*.*|*.*";
+
+			// Use opened DVD folder
+			if (sLastDVDDir != null)
+			{
+				if ((new System.IO.DirectoryInfo(sLastDVDDir)).Exists == true)
+					dlg.InitialDirectory = sLastDVDDir;
+			}
+
+			// Show open file dialog box
+			Nullable<bool> result = dlg.ShowDialog();
+
+			// Quit if selection is canceled
+			if (result != true) return;
+
+			sLastDVDDir = (new FileInfo(dlg.FileName)).DirectoryName;
+
+			// Close player / cleanup
+			CleanUpPlayer();
+			(listViewVideoDVD.ItemsSource as ObservableCollection<VideoDVDListData.VideoDVDListItem>).Clear();
+
+			// Addition to DVD listview
+			listViewVideoDVD.Visibility = Visibility.Visible;
+			listViewVideoFiles.Visibility = Visibility.Hidden;
+
+			eSourceType = eSOURCE_TYPE.SOURCE_TYPE_DVD;
+
+			// Get titles with MediaReveal
+			MediaReveal mediaReveal;
+			try
+			{
+				mediaReveal = new MediaReveal();
+			}
+			catch (Exception)
+			{
+				MessageBox.Show("ERROR: HDX4MediaReveal not found");
+				CountItems();
+				return;
+			}
+			mediaReveal.AnalyzeVideoDVD(this, dlg.FileName);
+
+			// count
+			CountItems();
 		}
 
 		/// <summary>
@@ -1020,6 +1076,148 @@ namespace VideoMizer2
 			}
 		}
 
+
+		public void menuCheckItem_Click(object sender, RoutedEventArgs e)
+		{
+			if (listViewVideoFiles.SelectedItems.Count > 0)
+			{
+				foreach (VideoFileListData.VideoFileListItem iItem in listViewVideoFiles.SelectedItems)
+				{
+					iItem.IsSelected = true;
+				}
+			}
+		}
+
+		public void menuUncheckItem_Click(object sender, RoutedEventArgs e)
+		{
+			if (listViewVideoFiles.SelectedItems.Count > 0)
+			{
+				foreach (VideoFileListData.VideoFileListItem iItem in listViewVideoFiles.SelectedItems)
+				{
+					iItem.IsSelected = false;
+				}
+			}
+		}
+
+		public void menuCheckAll_Click(object sender, RoutedEventArgs e)
+		{
+			if (listViewVideoFiles.Items.Count > 0)
+			{
+				foreach (VideoFileListData.VideoFileListItem iItem in listViewVideoFiles.Items)
+				{
+					iItem.IsSelected = true;
+				}
+			}
+		}
+
+		public void menuUncheckAll_Click(object sender, RoutedEventArgs e)
+		{
+			if (listViewVideoFiles.Items.Count > 0)
+			{
+				foreach (VideoFileListData.VideoFileListItem iItem in listViewVideoFiles.Items)
+				{
+					iItem.IsSelected = false;
+				}
+			}
+		}
+
+		public void menuDeleteItem_Click(object sender, RoutedEventArgs e)
+		{
+			// delete selected list items
+			ObservableCollection<VideoFileListData.VideoFileListItem> colItems = listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>;
+			foreach (VideoFileListData.VideoFileListItem iItem in new ArrayList(listViewVideoFiles.SelectedItems))
+			{
+				colItems.Remove(iItem);
+			}
+
+			// count
+			CountItems();
+		}
+
+		public void menuDeleteAll_Click(object sender, RoutedEventArgs e)
+		{
+			// delete list items
+			(listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>).Clear();
+
+			// count
+			CountItems();
+		}
+
+		public void menuBoxOpenPath_Click(object sender, RoutedEventArgs e)
+		{
+			// Get selected boxItem
+			if (listBoxVideoFiles.SelectedItems.Count <= 0)
+				return;
+
+			VideoFileListData.VideoFileListItem selItem = (VideoFileListData.VideoFileListItem)listBoxVideoFiles.SelectedItem;
+			Process.Start(selItem.FileLink.Remove(selItem.FileLink.LastIndexOf("\\")));
+		}
+
+		public void menuBoxCheckItem_Click(object sender, RoutedEventArgs e)
+		{
+			if (listBoxVideoFiles.SelectedItems.Count > 0)
+			{
+				foreach (VideoFileListData.VideoFileListItem iItem in listBoxVideoFiles.SelectedItems)
+				{
+					iItem.IsSelected = true;
+				}
+			}
+		}
+
+		public void menuBoxUncheckItem_Click(object sender, RoutedEventArgs e)
+		{
+			if (listBoxVideoFiles.SelectedItems.Count > 0)
+			{
+				foreach (VideoFileListData.VideoFileListItem iItem in listBoxVideoFiles.SelectedItems)
+				{
+					iItem.IsSelected = false;
+				}
+			}
+		}
+
+		public void menuBoxCheckAll_Click(object sender, RoutedEventArgs e)
+		{
+			if (listBoxVideoFiles.Items.Count > 0)
+			{
+				foreach (VideoFileListData.VideoFileListItem iItem in listBoxVideoFiles.Items)
+				{
+					iItem.IsSelected = true;
+				}
+			}
+		}
+
+		public void menuBoxUncheckAll_Click(object sender, RoutedEventArgs e)
+		{
+			if (listBoxVideoFiles.Items.Count > 0)
+			{
+				foreach (VideoFileListData.VideoFileListItem iItem in listBoxVideoFiles.Items)
+				{
+					iItem.IsSelected = false;
+				}
+			}
+		}
+
+		public void menuBoxDeleteItem_Click(object sender, RoutedEventArgs e)
+		{
+			// delete selected list items
+			ObservableCollection<VideoFileListData.VideoFileListItem> colItems = listBoxVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>;
+			foreach (VideoFileListData.VideoFileListItem iItem in new ArrayList(listBoxVideoFiles.SelectedItems))
+			{
+				colItems.Remove(iItem);
+			}
+
+			// count
+			CountItems();
+		}
+
+		public void menuBoxDeleteAll_Click(object sender, RoutedEventArgs e)
+		{
+			// delete list items
+			(listBoxVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>).Clear();
+
+			// count
+			CountItems();
+		}
 		#endregion FILE LIST
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -20,6 +21,29 @@ namespace VideoMizer2
     {
         #region List Handling
 
+
+        /// ---------------------------------------------------------------------------------
+        public void menuDVDOpenPath_Click(object sender, RoutedEventArgs e)
+        {
+            // Get selected listItem
+            if (listViewVideoDVD.SelectedItems.Count <= 0)
+                return;
+
+            VideoDVDListData.VideoDVDListItem selItem = (VideoDVDListData.VideoDVDListItem)listViewVideoDVD.SelectedItem;
+            Process.Start(selItem.FileLink.Remove(selItem.FileLink.LastIndexOf("\\")));
+        }
+
+        /// ---------------------------------------------------------------------------------
+        public void menuDVDCheckItem_Click(object sender, RoutedEventArgs e)
+        {
+            if (listViewVideoDVD.SelectedItems.Count > 0)
+            {
+                foreach (VideoDVDListData.VideoDVDListItem iItem in listViewVideoDVD.SelectedItems)
+                {
+                    iItem.IsSelected = true;
+                }
+            }
+        }
 
         /// ---------------------------------------------------------------------------------
         public void menuDVDUncheckItem_Click(object sender, RoutedEventArgs e)
@@ -245,6 +269,29 @@ namespace VideoMizer2
             }
         }
 
+
+
+        /// ---------------------------------------------------------------------------------
+        public bool CheckList()
+        {
+            // A conversion needs at least one checked item in the list in use
+            if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_DVD)
+            {
+                foreach (VideoDVDListData.VideoDVDListItem iItem in listViewVideoDVD.Items)
+                {
+                    if (iItem.IsSelected)
+                        return true;
+                }
+                return false;
+            }
+
+            foreach (VideoFileListData.VideoFileListItem iItem in listViewVideoFiles.Items)
+            {
+                if (iItem.IsSelected)
+                    return true;
+            }
+            return false;
+        }
 
 
         /// ------------------------------------------------------
@@ -546,7 +593,7 @@ namespace VideoMizer2
                 ctrlPreviewPlayer.SetCurrentPosistion(dCurPos);
                 ctrlOriginalPlayer.SetCurrentPosistion(dCurPos);
 
-                if (iState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAYING)
+                if (iState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAY)
                 {
                     playButton.IsChecked = true;
                     ctrlPreviewPlayer.btnPlayerPlay_Click(null, null);
@@ -670,7 +717,7 @@ namespace VideoMizer2
                 ctrlPreviewPlayer.SetCurrentPosistion(dCurPos);
                 ctrlOriginalPlayer.SetCurrentPosistion(dCurPos);
 
-                if (iState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAYING)
+                if (iState == controlMiniPlayer.ePLAY_STATE.PLAY_STATE_PLAY)
                 {
                     playButton.IsChecked = true;
                     ctrlPreviewPlayer.btnPlayerPlay_Click(null, null);

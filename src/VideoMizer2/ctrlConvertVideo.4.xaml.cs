@@ -25,46 +25,10 @@ using System.Net.NetworkInformation;
 using Microsoft.Win32;
 using System.Xml;
 using MessBox = System.Windows.MessageBox;
-using VEDefines;
-using VEQueData;
-using EffectItemsData;
 using VideoFileListData;
 using VideoDVDListData;
 using VideoExplorer;
 
-namespace VideoMizer2
-{
-    /// <summary>
-    /// Three copies of the same five optimisation values. The UserDef fields are written when saved
-    /// as default, the Def fields are restored by reset, and the plain fields are copied from the
-    /// controls for the loaded item.
-    /// </summary>
-    class SetOptimizeHolder
-    {
-        //userdefinde
-        public bool bUseOptimizeUserDef;
-        public bool bAutoOptimizeUserDef;
-        public int iOptimizeValueUserDef;
-        public bool bAutoColorUserDef;
-        public bool bHDRUserDef;
-
-        //default
-        public bool bUseOptimizeDef;
-        public bool bAutoOptimizeDef;
-        public int iOptimizeValueDef;
-        public bool bAutoColorDef;
-        public bool bHDRDef;
-
-        //current for input file
-        public bool bUseOptimize;
-        public bool bAutoOptimize;
-        public int iOptimizeValue;
-        public bool bAutoColor;
-        public bool bHDR;
-
-    }
-}
-//*************************************************************************************************
 namespace VideoMizer2
 {
     public partial class ctrlConvertVideo : System.Windows.Controls.UserControl
@@ -1099,6 +1063,338 @@ namespace VideoMizer2
             }
 
             RefreshCurOptimizeSettings();
+        }
+
+        //
+        //All effects: Pass current data into SETTINGS
+        private void RefreshAllSettings()
+        {
+            RefreshCurOptimizeSettings();
+            RefreshCurStabilizeSettings();
+            RefreshCurRotateSettings();
+        }
+        //
+        //Stabilize: Pass current data into SETTINGS
+        private void RefreshCurStabilizeSettings()
+        {
+            try
+            {
+                holderStabilize.bUseStabilize = checkStabilizeVideo.IsChecked.Value;
+                holderStabilize.bAutoStabilize = checkAutoStabilize.IsChecked.Value;
+                // Mode numbers as in LoadSettings: 0 Full, 1 Translation, 2 Rotation
+                if (radioStabFull.IsChecked == true)
+                { holderStabilize.iStabilizeMode = 0; }
+                if (radioStabTranslation.IsChecked == true)
+                { holderStabilize.iStabilizeMode = 1; }
+                if (radioStabRotation.IsChecked == true)
+                { holderStabilize.iStabilizeMode = 2; }
+                holderStabilize.iStabilizeStrength = (int)stabilizeQualitySlider.Value;
+                holderStabilize.iFeatureCount = holderStabilize.iFeatureCountUserDef;
+                holderStabilize.bDrawMotion = checkStabilizeDraw.IsChecked.Value;
+                holderStabilize.bResize = checkStabilizeResize.IsChecked.Value;
+
+                if (checkStabilizeVideo.IsChecked == true)
+                {
+                    checkAutoStabilize.IsEnabled = true;
+                    checkAutoStabilize.Opacity = 1;
+
+                    expStabilize.IsExpanded = true;
+
+                    if (checkAutoStabilize.IsChecked == true)
+                    {
+                        stackStabilizeSettings.IsEnabled = false;
+                        stackStabilizeSettings.Opacity = 0.5;
+                    }
+                    else
+                    {
+                        stackStabilizeSettings.IsEnabled = true;
+                        stackStabilizeSettings.Opacity = 1;
+                    }
+                }
+                else
+                {
+                    checkAutoStabilize.IsEnabled = false;
+                    checkAutoStabilize.Opacity = 0.5;
+
+                    stackStabilizeSettings.IsEnabled = false;
+                    stackStabilizeSettings.Opacity = 0.5;
+                }
+
+                String sStabilizeStr = "";
+                XmlElement xmlLangRoot = mainWindow.g_xmlLangRoot;
+                try
+                {
+                    if (checkAutoStabilize.IsChecked == true)
+                    {
+                        sStabilizeStr = xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_AUTOMATIC").InnerText;
+                    }
+                    else if (holderStabilize.iStabilizeMode == 0)
+                    {
+                        sStabilizeStr = xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_ENTIRE").InnerText;
+                    }
+                    else if (holderStabilize.iStabilizeMode == 1)
+                    {
+                        sStabilizeStr = xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_ONLY_SHAKE").InnerText;
+                    }
+                    else if (holderStabilize.iStabilizeMode == 2)
+                    {
+                        sStabilizeStr = xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_ONLY_ROTATE").InnerText;
+                    }
+                }
+                catch (Exception ex)
+                {
+                }
+
+                // Must be set before the item update below, because btnStabilizeAll_Click copies
+                // this text into every item.
+                txtStabilizeInfo.Text = sStabilizeStr;
+
+                //pass to file item
+                if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_FILE)
+                {
+                    if (curLoadedVideoItem != null)
+                    {
+                        curLoadedVideoItem.UseStabilize = holderStabilize.bUseStabilize;
+                        curLoadedVideoItem.AutoStabilize = holderStabilize.bAutoStabilize;
+                        curLoadedVideoItem.StabilizeMode = holderStabilize.iStabilizeMode;
+                        curLoadedVideoItem.StabilizeStrength = holderStabilize.iStabilizeStrength;
+                        curLoadedVideoItem.FeatureCount = holderStabilize.iFeatureCount;
+                        curLoadedVideoItem.DrawMotion = holderStabilize.bDrawMotion;
+                        curLoadedVideoItem.bResize = holderStabilize.bResize;
+
+                        curLoadedVideoItem.StabilizeString = "-";
+                        if (checkStabilizeVideo.IsChecked == true)
+                        {
+                            curLoadedVideoItem.StabilizeString = sStabilizeStr;
+                        }
+                    }
+                    else if (listViewVideoFiles.Items.Count > 0)
+                    {
+                        //Apply to all
+                        btnStabilizeAll_Click(null, null);
+                    }
+                }
+                //pass to dvd item
+                if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_DVD)
+                {
+                    if (curLoadedDVDItem != null)
+                    {
+                        curLoadedDVDItem.UseStabilize = holderStabilize.bUseStabilize;
+                        curLoadedDVDItem.AutoStabilize = holderStabilize.bAutoStabilize;
+                        curLoadedDVDItem.StabilizeMode = holderStabilize.iStabilizeMode;
+                        curLoadedDVDItem.StabilizeStrength = holderStabilize.iStabilizeStrength;
+                        curLoadedDVDItem.FeatureCount = holderStabilize.iFeatureCount;
+                        curLoadedDVDItem.DrawMotion = holderStabilize.bDrawMotion;
+                        curLoadedDVDItem.bResize = holderStabilize.bResize;
+
+                        curLoadedDVDItem.StabilizeString = "-";
+                        if (checkStabilizeVideo.IsChecked == true)
+                        {
+                            curLoadedDVDItem.StabilizeString = sStabilizeStr;
+                        }
+                    }
+                    else if (listViewVideoDVD.Items.Count > 0)
+                    {
+                        //Apply to all
+                        btnStabilizeAll_Click(null, null);
+                    }
+                }
+
+                //pass to player
+                EnhancePreview(false);
+            }
+            catch (Exception ex1)
+            {
+            }
+        }
+        //
+        public void checkStabilizeVideo_Click(object sender, RoutedEventArgs e)
+        {
+            RefreshCurStabilizeSettings();
+        }
+        //
+        private void btnStabilizeAll_Click(object sender, RoutedEventArgs e)
+        {
+            //pass to file item
+            if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_FILE)
+            {
+                if (listViewVideoFiles.Items.Count <= 0)
+                {
+                    return;
+                }
+
+                foreach (VideoFileListItem tmpFileItem in listViewVideoFiles.Items)
+                {
+                    tmpFileItem.UseStabilize = holderStabilize.bUseStabilize;
+                    tmpFileItem.AutoStabilize = holderStabilize.bAutoStabilize;
+                    tmpFileItem.StabilizeMode = holderStabilize.iStabilizeMode;
+                    tmpFileItem.StabilizeStrength = holderStabilize.iStabilizeStrength;
+                    tmpFileItem.FeatureCount = holderStabilize.iFeatureCount;
+                    tmpFileItem.DrawMotion = holderStabilize.bDrawMotion;
+                    tmpFileItem.bResize = holderStabilize.bResize;
+
+                    tmpFileItem.StabilizeString = "-";
+                    if (checkStabilizeVideo.IsChecked == true)
+                    {
+                        tmpFileItem.StabilizeString = txtStabilizeInfo.Text;
+                    }
+                }
+            }
+            //pass to dvd item
+            if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_DVD)
+            {
+                if (listViewVideoDVD.Items.Count <= 0)
+                {
+                    return;
+                }
+
+                foreach (VideoDVDListItem tmpFileItem in listViewVideoDVD.Items)
+                {
+                    tmpFileItem.UseStabilize = holderStabilize.bUseStabilize;
+                    tmpFileItem.AutoStabilize = holderStabilize.bAutoStabilize;
+                    tmpFileItem.StabilizeMode = holderStabilize.iStabilizeMode;
+                    tmpFileItem.StabilizeStrength = holderStabilize.iStabilizeStrength;
+                    tmpFileItem.FeatureCount = holderStabilize.iFeatureCount;
+                    tmpFileItem.DrawMotion = holderStabilize.bDrawMotion;
+                    tmpFileItem.bResize = holderStabilize.bResize;
+
+                    tmpFileItem.StabilizeString = "-";
+                    if (checkStabilizeVideo.IsChecked == true)
+                    {
+                        tmpFileItem.StabilizeString = txtStabilizeInfo.Text;
+                    }
+                }
+            }
+        }
+        //
+        //Rotate: Pass current data into SETTINGS
+        private void RefreshCurRotateSettings()
+        {
+            try
+            {
+                holderRotate.bUseRotate = checkRotateVideo.IsChecked.Value;
+
+                if (checkRotateVideo.IsChecked == true)
+                {
+                    stackRotateSettings.IsEnabled = true;
+                    stackRotateSettings.Opacity = 1;
+
+                    expRotate.IsExpanded = true;
+                }
+                else
+                {
+                    stackRotateSettings.IsEnabled = false;
+                    stackRotateSettings.Opacity = 0.5;
+                }
+
+                // 90 shows as "+90" and 270 as "-90", as in CreateVideoFileItem
+                String sAngleStr = holderRotate.iRotateAngle.ToString();
+                if (holderRotate.iRotateAngle == 90)
+                { sAngleStr = "+90"; }
+                else if (holderRotate.iRotateAngle == 270)
+                { sAngleStr = "-90"; }
+
+                txtRotateAngle.Text = sAngleStr;
+                // Must be set before the item update below, because btnRotateAll_Click copies
+                // this text into every item.
+                txtRotateInfo.Text = sAngleStr + "°";
+
+                //pass to file item
+                if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_FILE)
+                {
+                    if (curLoadedVideoItem != null)
+                    {
+                        curLoadedVideoItem.UseRotate = holderRotate.bUseRotate;
+                        curLoadedVideoItem.Angle = holderRotate.iRotateAngle;
+
+                        curLoadedVideoItem.AngleString = "-";
+                        if (checkRotateVideo.IsChecked == true)
+                        {
+                            curLoadedVideoItem.AngleString = txtRotateInfo.Text;
+                        }
+                    }
+                    else if (listViewVideoFiles.Items.Count > 0)
+                    {
+                        //Apply to all
+                        btnRotateAll_Click(null, null);
+                    }
+                }
+                //pass to dvd item
+                if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_DVD)
+                {
+                    if (curLoadedDVDItem != null)
+                    {
+                        curLoadedDVDItem.UseRotate = holderRotate.bUseRotate;
+                        curLoadedDVDItem.Angle = holderRotate.iRotateAngle;
+
+                        curLoadedDVDItem.AngleString = "-";
+                        if (checkRotateVideo.IsChecked == true)
+                        {
+                            curLoadedDVDItem.AngleString = txtRotateInfo.Text;
+                        }
+                    }
+                    else if (listViewVideoDVD.Items.Count > 0)
+                    {
+                        //Apply to all
+                        btnRotateAll_Click(null, null);
+                    }
+                }
+
+                //pass to player
+                EnhancePreview(false);
+            }
+            catch (Exception ex1)
+            {
+            }
+        }
+        //
+        public void checkRotateVideo_Click(object sender, RoutedEventArgs e)
+        {
+            RefreshCurRotateSettings();
+        }
+        //
+        private void btnRotateAll_Click(object sender, RoutedEventArgs e)
+        {
+            //pass to file item
+            if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_FILE)
+            {
+                if (listViewVideoFiles.Items.Count <= 0)
+                {
+                    return;
+                }
+
+                foreach (VideoFileListItem tmpFileItem in listViewVideoFiles.Items)
+                {
+                    tmpFileItem.UseRotate = holderRotate.bUseRotate;
+                    tmpFileItem.Angle = holderRotate.iRotateAngle;
+
+                    tmpFileItem.AngleString = "-";
+                    if (checkRotateVideo.IsChecked == true)
+                    {
+                        tmpFileItem.AngleString = txtRotateInfo.Text;
+                    }
+                }
+            }
+            //pass to dvd item
+            if (eSourceType == eSOURCE_TYPE.SOURCE_TYPE_DVD)
+            {
+                if (listViewVideoDVD.Items.Count <= 0)
+                {
+                    return;
+                }
+
+                foreach (VideoDVDListItem tmpFileItem in listViewVideoDVD.Items)
+                {
+                    tmpFileItem.UseRotate = holderRotate.bUseRotate;
+                    tmpFileItem.Angle = holderRotate.iRotateAngle;
+
+                    tmpFileItem.AngleString = "-";
+                    if (checkRotateVideo.IsChecked == true)
+                    {
+                        tmpFileItem.AngleString = txtRotateInfo.Text;
+                    }
+                }
+            }
         }
     }
 }

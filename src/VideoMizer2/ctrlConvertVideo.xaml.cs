@@ -10,7 +10,6 @@ using System.Xml;
 using System.Threading;
 using System.Windows.Threading;
 
-using Get2Gether;
 using Microsoft.Win32;
 
 namespace VideoMizer2

@@ -81,7 +81,7 @@ namespace VideoMizer2
             refreshRegistrationDialog();
 
             // After each branch exactly one of the three g_bIs flags is true.
-            if(registerRegSys.RegState == Ralbevel.Common.RegSys.RegStates.FULLVERSION)
+            if(registerRegSys.RegState == Ralbevel.Common.RegSys.RegStates.REGISTERED)
             {
                 // switch directly to video select
                 mainWindow.SwitchFunction(MainWindow.eFunctionDlg.DLG_CON_VIDEO);
@@ -169,6 +169,9 @@ namespace VideoMizer2
 
         public void refreshRegistrationDialog()
         {
+            if (registerRegSys == null)
+                return;
+
             // The cached state is used, so callers must update curRegState first or the panel
             // shows the old state.
             Ralbevel.Common.RegSys.RegStates regState = curRegState;
@@ -342,6 +345,9 @@ namespace VideoMizer2
 
         public void btnCheckKey_Click(object sender, RoutedEventArgs e)
         {
+            if (registerRegSys == null)
+                return;
+
             System.Xml.XmlElement lang = mainWindow.g_xmlLangRoot;
 
             wndMessage msg = null;

@@ -97,7 +97,7 @@ namespace Ralbevel.Common
                 Trace.WriteLine(e.Error.Message);
             }
  
-            string url = e.Result as string;
+            string url = e.Error == null ? e.Result as string : null;
             if (!string.IsNullOrEmpty(url))
             {
                 // "http" also matches https addresses.
