@@ -1,6 +1,6 @@
 // Stand-in for HDX4MediaPlayer2, the video player (a renderer, a COM library that can't be had here).
 // A plain stand-in: Open keeps the link, duration and position are 0 until set, Play raises start,
-// Pause raises pause, and a snapshot reports no picture. It decodes and draws nothing.
+// Pause raises pause, and a snapshot reports no picture. It decodes, draws and plays nothing.
 namespace HDX4MediaPlayer2
 {
     public delegate void OnStartEventHandler();
@@ -13,6 +13,7 @@ namespace HDX4MediaPlayer2
 
         private string sLink;
         private int hVideoWindow;
+        private double dVolume;
         private double dPosition;
 
         public void SetVideoWindow(int hWnd)
@@ -78,6 +79,11 @@ namespace HDX4MediaPlayer2
 
         public void SetWindowSize(int width, int height)
         {
+        }
+
+        public void SetVolume(double volume)
+        {
+            dVolume = volume;
         }
 
         public void SelectAudioStream(int index)

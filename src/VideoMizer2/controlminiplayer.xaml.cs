@@ -859,6 +859,13 @@ namespace VideoMizer2
             // Math.Log is the natural log. vol 100 gives 0, vol 50 gives about -6.93, and vol 0
             // gives negative infinity.
             double val = 10 * Math.Log((double)((double)vol / 100.0));
+            try
+            {
+                oPlayer.SetVolume(val);
+            }
+            catch
+            {
+            }
         }
 
         public double GetCurrentDuration()
@@ -878,6 +885,14 @@ namespace VideoMizer2
 
         public void PlayerMute(int mute)
         {
+            if (mute != 0)
+            {
+                PlayerSetVolume(0);
+            }
+            else
+            {
+                PlayerSetVolume(100);
+            }
         }
 
         public void SetAudioStream(int audioindex)

@@ -449,6 +449,11 @@ namespace VideoMizer2
 
 			sLastDVDDir = (new FileInfo(dlg.FileName)).DirectoryName;
 
+			OpenVideoDVD(dlg.FileName);
+		}
+
+		private void OpenVideoDVD(string sDVDPath)
+		{
 			// Close player / cleanup
 			CleanUpPlayer();
 			(listViewVideoDVD.ItemsSource as ObservableCollection<VideoDVDListData.VideoDVDListItem>).Clear();
@@ -471,7 +476,7 @@ namespace VideoMizer2
 				CountItems();
 				return;
 			}
-			mediaReveal.AnalyzeVideoDVD(this, dlg.FileName);
+			mediaReveal.AnalyzeVideoDVD(this, sDVDPath);
 
 			// count
 			CountItems();
@@ -1217,6 +1222,95 @@ namespace VideoMizer2
 
 			// count
 			CountItems();
+		}
+
+		private void GridViewColumnHeaderClickedHandler(object sender, RoutedEventArgs e)
+		{
+			// Only column header clicks sort; other buttons in the list are ignored
+			GridViewColumnHeader headerClicked = e.OriginalSource as GridViewColumnHeader;
+			if (headerClicked == null || headerClicked.Column == null)
+				return;
+
+			// A second click on the same header turns the order round
+			ListSortDirection direction = ListSortDirection.Ascending;
+			if (headerClicked == _lastHeaderClicked && _lastDirection == ListSortDirection.Ascending)
+				direction = ListSortDirection.Descending;
+
+			// The check column has no display binding and sorts by the check mark
+			string sSortBy = "IsSelected";
+			System.Windows.Data.Binding binding = headerClicked.Column.DisplayMemberBinding as System.Windows.Data.Binding;
+			if (binding != null)
+				sSortBy = binding.Path.Path;
+
+			// Sort the collection itself, so the list shows the items in collection order
+			ObservableCollection<VideoFileListData.VideoFileListItem> colItems = listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>;
+			System.Reflection.PropertyInfo sortProperty = typeof(VideoFileListData.VideoFileListItem).GetProperty(sSortBy);
+			List<VideoFileListData.VideoFileListItem> sortedItems = new List<VideoFileListData.VideoFileListItem>(colItems);
+			sortedItems.Sort((a, b) => Comparer<object>.Default.Compare(sortProperty.GetValue(a, null), sortProperty.GetValue(b, null)));
+			if (direction == ListSortDirection.Descending)
+				sortedItems.Reverse();
+			for (int i = 0; i < sortedItems.Count; i++)
+			{
+				colItems.Move(colItems.IndexOf(sortedItems[i]), i);
+			}
+
+			_lastHeaderClicked = headerClicked;
+			_lastDirection = direction;
+		}
+
+		private void ListView_MouseMove(object sender, MouseEventArgs e)
+		{
+			// Drag the selected file to the player or the timeline
+			if (e.LeftButton == MouseButtonState.Pressed && listViewVideoFiles.SelectedItem != null)
+			{
+				DragDrop.DoDragDrop(listViewVideoFiles, new DataObject("dragListItem", listViewVideoFiles.SelectedItem), DragDropEffects.Copy);
+			}
+		}
+
+		private void ListBox_MouseMove(object sender, MouseEventArgs e)
+		{
+			// Drag the selected file to the player or the timeline
+			if (e.LeftButton == MouseButtonState.Pressed && listBoxVideoFiles.SelectedItem != null)
+			{
+				DragDrop.DoDragDrop(listBoxVideoFiles, new DataObject("dragListItem", listBoxVideoFiles.SelectedItem), DragDropEffects.Copy);
+			}
+		}
+
+		private void listBoxVideoFiles_Drop(object sender, DragEventArgs e)
+		{
+			// Both views show the same file list
+			listViewVideoFiles_Drop(sender, e);
+		}
+
+		private void listBoxVideoFiles_KeyDown(object sender, System.Windows.Input.KeyEventArgs e)
+		{
+			// Delete
+			if (e.Key == Key.Delete)
+			{
+				menuBoxDeleteItem_Click(null, null);
+			}
+
+			// Return - play selected, as a double click on the list does
+			if (e.Key == Key.Return && listBoxVideoFiles.SelectedItem != null)
+			{
+				listViewVideoFiles.SelectedItem = listBoxVideoFiles.SelectedItem;
+				listViewItem_DoubleClick(null, null);
+			}
+		}
+
+		private void listBoxVideoFiles_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+		{
+			// All menu entries are enabled or disabled together, based only on whether the list is
+			// empty.
+			bool bEnable = listBoxVideoFiles.Items.Count > 0;
+
+			boxMenu_OpenRoot.IsEnabled = bEnable;
+			boxMenu_SelectFile.IsEnabled = bEnable;
+			boxMenu_UnselectFile.IsEnabled = bEnable;
+			boxMenu_SelectAll.IsEnabled = bEnable;
+			boxMenu_UnselectAll.IsEnabled = bEnable;
+			boxMenu_RemoveFile.IsEnabled = bEnable;
+			boxMenu_RemoveAll.IsEnabled = bEnable;
 		}
 		#endregion FILE LIST
     }

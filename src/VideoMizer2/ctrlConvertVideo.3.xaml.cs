@@ -96,6 +96,80 @@ namespace VideoMizer2
 
 
         /// ---------------------------------------------------------------------------------
+        private void listViewVideoDVD_Drop(object sender, DragEventArgs e)
+        {
+            // A dropped VIDEO_TS.IFO or ISO image is opened like the DVD dialog does
+            if (e.Data.GetDataPresent(System.Windows.DataFormats.FileDrop))
+            {
+                string[] files = (string[])e.Data.GetData(System.Windows.DataFormats.FileDrop);
+                string sDVDPath = files[0];
+                if (sDVDPath.ToLower().EndsWith("video_ts.ifo") || sDVDPath.ToLower().EndsWith(".iso"))
+                {
+                    OpenVideoDVD(sDVDPath);
+                }
+            }
+        }
+
+        /// ---------------------------------------------------------------------------------
+        private void listViewVideoDVD_KeyDown(object sender, KeyEventArgs e)
+        {
+            // Return - play selected
+            if (e.Key == Key.Return && listViewVideoDVD.SelectedItem != null)
+            {
+                LoadDVDItem((VideoDVDListData.VideoDVDListItem)listViewVideoDVD.SelectedItem);
+            }
+        }
+
+        /// ---------------------------------------------------------------------------------
+        private void listViewVideoDVD_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Reset thumbnail display
+            imgListThumb.Source = new BitmapImage(new Uri("pack://application:,,,/Images/Main/no_preview.png"));
+            borderThumbAudio.Visibility = Visibility.Hidden;
+            txtListThumbName.Text = "-";
+            txtListThumbFormat.Text = "-";
+            txtListThumbDuration.Text = "-";
+            txtListThumbVideo.Text = "-";
+            txtListThumbAudio.Text = "-";
+
+            // Selected item display
+            try
+            {
+                VideoDVDListData.VideoDVDListItem item = (VideoDVDListData.VideoDVDListItem)listViewVideoDVD.SelectedItem;
+                txtListThumbName.Text = item.FileName;
+                txtListThumbFormat.Text = "DVD (" + item.DisplayRatio + ")";
+                txtListThumbDuration.Text = item.FileDuration;
+                txtListThumbVideo.Text = item.VideoRate + ", " + item.FileScreensize + ", " + item.FileFramerate;
+                txtListThumbAudio.Text = item.AudioRate;
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        /// ---------------------------------------------------------------------------------
+        private void listViewVideoDVD_ContextMenuOpening(object sender, ContextMenuEventArgs e)
+        {
+            bool bEnable = listViewVideoDVD.Items.Count > 0;
+
+            dvdMenu_SelectFile.IsEnabled = bEnable;
+            dvdMenu_UnselectFile.IsEnabled = bEnable;
+            dvdMenu_SelectAll.IsEnabled = bEnable;
+            dvdMenu_UnselectAll.IsEnabled = bEnable;
+            dvdMenu_RemoveAll.IsEnabled = bEnable;
+        }
+
+        /// ---------------------------------------------------------------------------------
+        private void ListDVD_MouseMove(object sender, MouseEventArgs e)
+        {
+            // Drag the selected title to the player or the timeline
+            if (e.LeftButton == MouseButtonState.Pressed && listViewVideoDVD.SelectedItem != null)
+            {
+                DragDrop.DoDragDrop(listViewVideoDVD, new DataObject("dragDVDItem", listViewVideoDVD.SelectedItem), DragDropEffects.Copy);
+            }
+        }
+
+        /// ---------------------------------------------------------------------------------
         private void CountItems()
         {
             // we need source type
@@ -827,60 +901,64 @@ namespace VideoMizer2
                 else if (e.Data.GetDataPresent("dragDVDItem"))
                 {
                     // get file item
-                    VideoDVDListData.VideoDVDListItem oItem = e.Data.GetData("dragDVDItem") as VideoDVDListData.VideoDVDListItem;
-
-                    // get language strings
-                    XmlElement xmlLangRoot = mainWindow.g_xmlLangRoot;
-                    try
-                    {
-                        string sStrVideo = xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_L0_DETAILS_VIDEO").InnerText;
-                        string sStrAudio = xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_L0_DETAILS_AUDIO").InnerText;
-                        // "DVD" is fixed text here; file items show their own FileFormat instead.
-                        txtTimelineInput.Text = "DVD, " + sStrVideo + " " + txtListThumbVideo.Text + " - " + sStrAudio + " " + txtListThumbAudio.Text;
-                    }
-                    catch
-                    {
-                    }
-
-                    // save for preview
-                    curLoadedDVDItem = oItem;
-
-                    // force refresh of all control values - dependencies
-                    RefreshAllSettings();
-
-                    // enhancePreview
-                    EnhancePreview(true);
-
-                    // generate stripe
-                    try
-                    {
-                        // we have a new file - the old one needs to be stopped!
-                        bTimelineLoaderNewFile = true;
-                        if (bgTimelineLoader.IsBusy)
-                        {
-                            // thumb 0
-                            iTimelineLoaderCurThumbIndex = 0;
-                            sTimelineLoaderCurFile = oItem.FileLink;
-                            iTimelineLoaderTitle = oItem.iTitle;
-                            // Same spacing rule as for files: (Maximum - 1) / 10. Here the DVD
-                            // title number goes to the loader, where files use -1.
-                            nTimelineLoaderCurDuration = (playerSlider.Maximum - 1) / 10; // 10 pictures to generate
-                            bCancelTimelineLoader = true;
-                        }
-                        else
-                        {
-                            // thumb 0    
-                            iTimelineLoaderCurThumbIndex = 0;
-                            sTimelineLoaderCurFile = oItem.FileLink;
-                            iTimelineLoaderTitle = oItem.iTitle;
-                            nTimelineLoaderCurDuration = (playerSlider.Maximum - 1) / 10; // 10 pictures to generate
-                            bgTimelineLoader.RunWorkerAsync();
-                        }
-                    }
-                    catch
-                    {
-                    }
+                    LoadDVDItem(e.Data.GetData("dragDVDItem") as VideoDVDListData.VideoDVDListItem);
                 }
+            }
+        }
+
+        /// ---------------------------------------------------------------------------------
+        private void LoadDVDItem(VideoDVDListData.VideoDVDListItem oItem)
+        {
+            // get language strings
+            XmlElement xmlLangRoot = mainWindow.g_xmlLangRoot;
+            try
+            {
+                string sStrVideo = xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_L0_DETAILS_VIDEO").InnerText;
+                string sStrAudio = xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_L0_DETAILS_AUDIO").InnerText;
+                // "DVD" is fixed text here; file items show their own FileFormat instead.
+                txtTimelineInput.Text = "DVD, " + sStrVideo + " " + txtListThumbVideo.Text + " - " + sStrAudio + " " + txtListThumbAudio.Text;
+            }
+            catch
+            {
+            }
+
+            // save for preview
+            curLoadedDVDItem = oItem;
+
+            // force refresh of all control values - dependencies
+            RefreshAllSettings();
+
+            // enhancePreview
+            EnhancePreview(true);
+
+            // generate stripe
+            try
+            {
+                // we have a new file - the old one needs to be stopped!
+                bTimelineLoaderNewFile = true;
+                if (bgTimelineLoader.IsBusy)
+                {
+                    // thumb 0
+                    iTimelineLoaderCurThumbIndex = 0;
+                    sTimelineLoaderCurFile = oItem.FileLink;
+                    iTimelineLoaderTitle = oItem.iTitle;
+                    // Same spacing rule as for files: (Maximum - 1) / 10. Here the DVD
+                    // title number goes to the loader, where files use -1.
+                    nTimelineLoaderCurDuration = (playerSlider.Maximum - 1) / 10; // 10 pictures to generate
+                    bCancelTimelineLoader = true;
+                }
+                else
+                {
+                    // thumb 0    
+                    iTimelineLoaderCurThumbIndex = 0;
+                    sTimelineLoaderCurFile = oItem.FileLink;
+                    iTimelineLoaderTitle = oItem.iTitle;
+                    nTimelineLoaderCurDuration = (playerSlider.Maximum - 1) / 10; // 10 pictures to generate
+                    bgTimelineLoader.RunWorkerAsync();
+                }
+            }
+            catch
+            {
             }
         }
 
@@ -1030,6 +1108,9 @@ namespace VideoMizer2
         /// ---------------------------------------------------------------------------------
         public void btnPlayerMute_Click(object sender, RoutedEventArgs e)
         {
+            // Only the preview player plays sound
+            bPlayerMuted = !bPlayerMuted;
+            ctrlPreviewPlayer.PlayerMute(BoolToInt(bPlayerMuted));
         }
 
 

@@ -1267,6 +1267,148 @@ namespace VideoMizer2
             }
         }
         //
+        private void checkAutoStabilize_Click(object sender, RoutedEventArgs e)
+        {
+            RefreshCurStabilizeSettings();
+        }
+        //
+        private void radioStabFull_Click(object sender, RoutedEventArgs e)
+        {
+            RefreshCurStabilizeSettings();
+        }
+        //
+        private void radioStabTranslation_Click(object sender, RoutedEventArgs e)
+        {
+            RefreshCurStabilizeSettings();
+        }
+        //
+        private void radioStabRotation_Click(object sender, RoutedEventArgs e)
+        {
+            RefreshCurStabilizeSettings();
+        }
+        //
+        private void checkStabilizeResize_Click(object sender, RoutedEventArgs e)
+        {
+            RefreshCurStabilizeSettings();
+        }
+
+        //---
+        private void checkStabilizeVideo_Checked(object sender, RoutedEventArgs e)
+        {
+            //avoid pre initialize complication
+            if (bControlInitialized == false)
+            {
+                return;
+            }
+            mainWindow.mainMenu_Stabilize.IsChecked = true;
+        }
+        //
+        private void checkStabilizeVideo_Unchecked(object sender, RoutedEventArgs e)
+        {
+            //avoid pre initialize complication
+            if (bControlInitialized == false)
+            {
+                return;
+            }
+            mainWindow.mainMenu_Stabilize.IsChecked = false;
+        }
+        //
+        private void checkAutoStabilize_Checked(object sender, RoutedEventArgs e)
+        {
+        }
+        //
+        private void checkAutoStabilize_Unchecked(object sender, RoutedEventArgs e)
+        {
+        }
+        //
+        private void radioStabFull_Checked(object sender, RoutedEventArgs e)
+        {
+        }
+        //
+        private void radioStabFull_Unchecked(object sender, RoutedEventArgs e)
+        {
+        }
+        //
+        private void radioStabTranslation_Checked(object sender, RoutedEventArgs e)
+        {
+        }
+        //
+        private void radioStabTranslation_Unchecked(object sender, RoutedEventArgs e)
+        {
+        }
+        //
+        private void radioStabRotation_Checked(object sender, RoutedEventArgs e)
+        {
+        }
+        //
+        private void radioStabRotation_Unchecked(object sender, RoutedEventArgs e)
+        {
+        }
+        //
+        private void stabilizeQualitySlider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
+        {
+            //avoid pre initialize complication
+            if (bControlInitialized == false)
+            {
+                return;
+            }
+
+            RefreshCurStabilizeSettings();
+        }
+        //
+        private void btnStabilizeDefault_Click(object sender, RoutedEventArgs e)
+        {
+            //Save as default, under the names LoadSettings reads
+            String myRegKeyPath = mainWindow.g_sAppRegKey + @"\Effects";
+            RegistryKey myRegKey1 = Registry.CurrentUser.CreateSubKey(myRegKeyPath);
+
+            myRegKey1.SetValue("Stabilize", BoolToInt(checkStabilizeVideo.IsChecked.Value), RegistryValueKind.DWord);//dword
+            myRegKey1.SetValue("AutoStabilize", BoolToInt(checkAutoStabilize.IsChecked.Value), RegistryValueKind.DWord);//dword
+            myRegKey1.SetValue("Full", BoolToInt(radioStabFull.IsChecked.Value), RegistryValueKind.DWord);//dword
+            myRegKey1.SetValue("Rotation", BoolToInt(radioStabRotation.IsChecked.Value), RegistryValueKind.DWord);//dword
+            myRegKey1.SetValue("Translation", BoolToInt(radioStabTranslation.IsChecked.Value), RegistryValueKind.DWord);//dword
+            myRegKey1.SetValue("StabilizeQuality", stabilizeQualitySlider.Value, RegistryValueKind.DWord);//dword
+            myRegKey1.SetValue("StabilizeResize", BoolToInt(checkStabilizeResize.IsChecked.Value), RegistryValueKind.DWord);//dword
+
+            //userdef
+            holderStabilize.bUseStabilizeUserDef = (Boolean)(checkStabilizeVideo.IsChecked);
+            holderStabilize.bAutoStabilizeUserDef = (Boolean)(checkAutoStabilize.IsChecked);
+            holderStabilize.iStabilizeModeUserDef = holderStabilize.iStabilizeMode;
+            holderStabilize.iStabilizeStrengthUserDef = (int)(stabilizeQualitySlider.Value);
+            holderStabilize.bResizeUserDef = (Boolean)(checkStabilizeResize.IsChecked);
+        }
+        //
+        private void btnStabilizeReset_Click(object sender, RoutedEventArgs e)
+        {
+            try
+            {
+                // Mode numbers as in LoadSettings: 0 Full, 1 Translation, 2 Rotation
+                checkStabilizeVideo.IsChecked = holderStabilize.bUseStabilizeDef;
+                checkAutoStabilize.IsChecked = holderStabilize.bAutoStabilizeDef;
+                radioStabFull.IsChecked = holderStabilize.iStabilizeModeDef == 0;
+                radioStabTranslation.IsChecked = holderStabilize.iStabilizeModeDef == 1;
+                radioStabRotation.IsChecked = holderStabilize.iStabilizeModeDef == 2;
+                stabilizeQualitySlider.Value = holderStabilize.iStabilizeStrengthDef;
+                checkStabilizeResize.IsChecked = holderStabilize.bResizeDef;
+            }
+            catch (Exception ex1)
+            {
+            }
+
+            RefreshCurStabilizeSettings();
+        }
+        //
+        private void btnStabilizePreview_Click(object sender, RoutedEventArgs e)
+        {
+            // Analyses the loaded item
+            mainWindow.ucConvertProgress.StartPreview();
+        }
+        //
+        private void btnStabilizeCancel_Click(object sender, RoutedEventArgs e)
+        {
+            mainWindow.ucConvertProgress.CancelConvert();
+        }
+        //
         //Rotate: Pass current data into SETTINGS
         private void RefreshCurRotateSettings()
         {
@@ -1395,6 +1537,69 @@ namespace VideoMizer2
                     }
                 }
             }
+        }
+        //
+        private void btnRotateLeft_Click(object sender, RoutedEventArgs e)
+        {
+            // Left adds 90 degrees, within 0 to 270; MediaConverter reads 90 as left
+            holderRotate.iRotateAngle = (holderRotate.iRotateAngle + 90) % 360;
+            RefreshCurRotateSettings();
+        }
+        //
+        private void btnRotateRight_Click(object sender, RoutedEventArgs e)
+        {
+            // Right takes 90 degrees away, within 0 to 270; MediaConverter reads 270 as right
+            holderRotate.iRotateAngle = (holderRotate.iRotateAngle + 270) % 360;
+            RefreshCurRotateSettings();
+        }
+
+        //---
+        private void checkRotateVideo_Checked(object sender, RoutedEventArgs e)
+        {
+            //avoid pre initialize complication
+            if (bControlInitialized == false)
+            {
+                return;
+            }
+            mainWindow.mainMenu_Rotate.IsChecked = true;
+        }
+        //
+        private void checkRotateVideo_Unchecked(object sender, RoutedEventArgs e)
+        {
+            //avoid pre initialize complication
+            if (bControlInitialized == false)
+            {
+                return;
+            }
+            mainWindow.mainMenu_Rotate.IsChecked = false;
+        }
+        //
+        private void btnRotateDefault_Click(object sender, RoutedEventArgs e)
+        {
+            //Save as default, under the names LoadSettings reads
+            String myRegKeyPath = mainWindow.g_sAppRegKey + @"\Effects";
+            RegistryKey myRegKey1 = Registry.CurrentUser.CreateSubKey(myRegKeyPath);
+
+            myRegKey1.SetValue("Rotate", BoolToInt(checkRotateVideo.IsChecked.Value), RegistryValueKind.DWord);//dword
+            myRegKey1.SetValue("RotateAngle", holderRotate.iRotateAngle, RegistryValueKind.DWord);//dword
+
+            //userdef
+            holderRotate.bUseRotateUserDef = (Boolean)(checkRotateVideo.IsChecked);
+            holderRotate.iRotateAngleUserDef = holderRotate.iRotateAngle;
+        }
+        //
+        private void btnRotateReset_Click(object sender, RoutedEventArgs e)
+        {
+            checkRotateVideo.IsChecked = holderRotate.bUseRotateDef;
+            holderRotate.iRotateAngle = holderRotate.iRotateAngleDef;
+
+            RefreshCurRotateSettings();
+        }
+        //
+        private void btnChangeOutput_Click(object sender, RoutedEventArgs e)
+        {
+            // Opens the format panel, as the main window's Format button does
+            mainWindow.btnFormat_Click(sender, e);
         }
     }
 }

@@ -48,6 +48,7 @@ namespace VideoMizer2
         private System.Windows.Forms.Timer introTimer;
         private int introCount;
         public bool bIntroDone;
+        private bool bPlayerMuted;
         private double dStartPosition;
         private double dStopPosition;
         private double dDuration;
