@@ -1084,59 +1084,27 @@ namespace VideoMizer2
 
 		public void menuCheckItem_Click(object sender, RoutedEventArgs e)
 		{
-			if (listViewVideoFiles.SelectedItems.Count > 0)
-			{
-				foreach (VideoFileListData.VideoFileListItem iItem in listViewVideoFiles.SelectedItems)
-				{
-					iItem.IsSelected = true;
-				}
-			}
+			CheckFileItems(listViewVideoFiles.SelectedItems, true);
 		}
 
 		public void menuUncheckItem_Click(object sender, RoutedEventArgs e)
 		{
-			if (listViewVideoFiles.SelectedItems.Count > 0)
-			{
-				foreach (VideoFileListData.VideoFileListItem iItem in listViewVideoFiles.SelectedItems)
-				{
-					iItem.IsSelected = false;
-				}
-			}
+			CheckFileItems(listViewVideoFiles.SelectedItems, false);
 		}
 
 		public void menuCheckAll_Click(object sender, RoutedEventArgs e)
 		{
-			if (listViewVideoFiles.Items.Count > 0)
-			{
-				foreach (VideoFileListData.VideoFileListItem iItem in listViewVideoFiles.Items)
-				{
-					iItem.IsSelected = true;
-				}
-			}
+			CheckFileItems(listViewVideoFiles.Items, true);
 		}
 
 		public void menuUncheckAll_Click(object sender, RoutedEventArgs e)
 		{
-			if (listViewVideoFiles.Items.Count > 0)
-			{
-				foreach (VideoFileListData.VideoFileListItem iItem in listViewVideoFiles.Items)
-				{
-					iItem.IsSelected = false;
-				}
-			}
+			CheckFileItems(listViewVideoFiles.Items, false);
 		}
 
 		public void menuDeleteItem_Click(object sender, RoutedEventArgs e)
 		{
-			// delete selected list items
-			ObservableCollection<VideoFileListData.VideoFileListItem> colItems = listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>;
-			foreach (VideoFileListData.VideoFileListItem iItem in new ArrayList(listViewVideoFiles.SelectedItems))
-			{
-				colItems.Remove(iItem);
-			}
-
-			// count
-			CountItems();
+			DeleteFileItems(listViewVideoFiles);
 		}
 
 		public void menuDeleteAll_Click(object sender, RoutedEventArgs e)
@@ -1160,65 +1128,52 @@ namespace VideoMizer2
 
 		public void menuBoxCheckItem_Click(object sender, RoutedEventArgs e)
 		{
-			if (listBoxVideoFiles.SelectedItems.Count > 0)
-			{
-				foreach (VideoFileListData.VideoFileListItem iItem in listBoxVideoFiles.SelectedItems)
-				{
-					iItem.IsSelected = true;
-				}
-			}
+			CheckFileItems(listBoxVideoFiles.SelectedItems, true);
 		}
 
 		public void menuBoxUncheckItem_Click(object sender, RoutedEventArgs e)
 		{
-			if (listBoxVideoFiles.SelectedItems.Count > 0)
-			{
-				foreach (VideoFileListData.VideoFileListItem iItem in listBoxVideoFiles.SelectedItems)
-				{
-					iItem.IsSelected = false;
-				}
-			}
+			CheckFileItems(listBoxVideoFiles.SelectedItems, false);
 		}
 
+		// The box shows the same file list as the list view, so the whole-list commands are the
+		// list view's.
 		public void menuBoxCheckAll_Click(object sender, RoutedEventArgs e)
 		{
-			if (listBoxVideoFiles.Items.Count > 0)
-			{
-				foreach (VideoFileListData.VideoFileListItem iItem in listBoxVideoFiles.Items)
-				{
-					iItem.IsSelected = true;
-				}
-			}
+			menuCheckAll_Click(sender, e);
 		}
 
 		public void menuBoxUncheckAll_Click(object sender, RoutedEventArgs e)
 		{
-			if (listBoxVideoFiles.Items.Count > 0)
-			{
-				foreach (VideoFileListData.VideoFileListItem iItem in listBoxVideoFiles.Items)
-				{
-					iItem.IsSelected = false;
-				}
-			}
+			menuUncheckAll_Click(sender, e);
 		}
 
 		public void menuBoxDeleteItem_Click(object sender, RoutedEventArgs e)
 		{
-			// delete selected list items
-			ObservableCollection<VideoFileListData.VideoFileListItem> colItems = listBoxVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>;
-			foreach (VideoFileListData.VideoFileListItem iItem in new ArrayList(listBoxVideoFiles.SelectedItems))
-			{
-				colItems.Remove(iItem);
-			}
-
-			// count
-			CountItems();
+			DeleteFileItems(listBoxVideoFiles);
 		}
 
 		public void menuBoxDeleteAll_Click(object sender, RoutedEventArgs e)
 		{
-			// delete list items
-			(listBoxVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>).Clear();
+			menuDeleteAll_Click(sender, e);
+		}
+
+		private void CheckFileItems(IEnumerable items, bool bChecked)
+		{
+			foreach (VideoFileListData.VideoFileListItem iItem in items)
+			{
+				iItem.IsSelected = bChecked;
+			}
+		}
+
+		private void DeleteFileItems(ListBox list)
+		{
+			// delete selected items of the list view or the box
+			ObservableCollection<VideoFileListData.VideoFileListItem> colItems = list.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>;
+			foreach (VideoFileListData.VideoFileListItem iItem in new ArrayList(list.SelectedItems))
+			{
+				colItems.Remove(iItem);
+			}
 
 			// count
 			CountItems();
