@@ -346,7 +346,10 @@ namespace VideoMizer2
         public void btnCheckKey_Click(object sender, RoutedEventArgs e)
         {
             if (registerRegSys == null)
+            {
+                System.Windows.MessageBox.Show("ERROR: EMRegSys not found");
                 return;
+            }
 
             System.Xml.XmlElement lang = mainWindow.g_xmlLangRoot;
 
