@@ -157,6 +157,24 @@ namespace VideoMizer2
             oPlayer = new HDX4MediaPlayer2.HDX4MediaPlayer2Impl();
             oPlayer.OnStart += new HDX4MediaPlayer2.OnStartEventHandler(player_OnStart);
             oPlayer.OnPause += new HDX4MediaPlayer2.OnPauseEventHandler(player_OnPause);
+
+            if (bPreviewPlayer)
+            {
+                System.Windows.Threading.DispatcherTimer positionTimer = new System.Windows.Threading.DispatcherTimer();
+                positionTimer.Interval = TimeSpan.FromMilliseconds(250);
+                positionTimer.Tick += positionTimer_Tick;
+                positionTimer.Start();
+            }
+        }
+
+        /// <summary>
+        /// While the preview plays, its position moves the seek slider, except while the user
+        /// holds the slider.
+        /// </summary>
+        private void positionTimer_Tick(object sender, EventArgs e)
+        {
+            if (ePlayState == ePLAY_STATE.PLAY_STATE_PLAY && !mainWindow.ucConvertVideo.bPlayerSliderChanged)
+                mainWindow.ucConvertVideo.playerSlider.Value = GetCurrentPosistion();
         }
 
         private void CreatePlayerWindow()

@@ -1216,7 +1216,7 @@ namespace VideoMizer2
 		private void ListView_MouseMove(object sender, MouseEventArgs e)
 		{
 			// Drag the selected file to the player or the timeline
-			if (e.LeftButton == MouseButtonState.Pressed && listViewVideoFiles.SelectedItem != null)
+			if (e.LeftButton == MouseButtonState.Pressed && Mouse.Captured == listViewVideoFiles && listViewVideoFiles.SelectedItem != null)
 			{
 				DragDrop.DoDragDrop(listViewVideoFiles, new DataObject("dragListItem", listViewVideoFiles.SelectedItem), DragDropEffects.Copy);
 			}
@@ -1225,7 +1225,7 @@ namespace VideoMizer2
 		private void ListBox_MouseMove(object sender, MouseEventArgs e)
 		{
 			// Drag the selected file to the player or the timeline
-			if (e.LeftButton == MouseButtonState.Pressed && listBoxVideoFiles.SelectedItem != null)
+			if (e.LeftButton == MouseButtonState.Pressed && Mouse.Captured == listBoxVideoFiles && listBoxVideoFiles.SelectedItem != null)
 			{
 				DragDrop.DoDragDrop(listBoxVideoFiles, new DataObject("dragListItem", listBoxVideoFiles.SelectedItem), DragDropEffects.Copy);
 			}

@@ -163,7 +163,7 @@ namespace VideoMizer2
         private void ListDVD_MouseMove(object sender, MouseEventArgs e)
         {
             // Drag the selected title to the player or the timeline
-            if (e.LeftButton == MouseButtonState.Pressed && listViewVideoDVD.SelectedItem != null)
+            if (e.LeftButton == MouseButtonState.Pressed && Mouse.Captured == listViewVideoDVD && listViewVideoDVD.SelectedItem != null)
             {
                 DragDrop.DoDragDrop(listViewVideoDVD, new DataObject("dragDVDItem", listViewVideoDVD.SelectedItem), DragDropEffects.Copy);
             }
