@@ -1004,13 +1004,7 @@ namespace VideoMizer2
 		private void listViewVideoFiles_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
 		{
             // Reset thumbnail display
-            imgListThumb.Source = new BitmapImage(new Uri("pack://application:,,,/Images/Main/no_preview.png"));
-            borderThumbAudio.Visibility = Visibility.Hidden;
-            txtListThumbName.Text = "-";
-            txtListThumbFormat.Text = "-";
-            txtListThumbDuration.Text = "-";
-            txtListThumbVideo.Text = "-";
-            txtListThumbAudio.Text = "-";
+            ResetListThumb();
 
             // Selected item thumbnail display
             try

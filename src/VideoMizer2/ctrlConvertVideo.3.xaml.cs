@@ -121,9 +121,8 @@ namespace VideoMizer2
         }
 
         /// ---------------------------------------------------------------------------------
-        private void listViewVideoDVD_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        private void ResetListThumb()
         {
-            // Reset thumbnail display
             imgListThumb.Source = new BitmapImage(new Uri("pack://application:,,,/Images/Main/no_preview.png"));
             borderThumbAudio.Visibility = Visibility.Hidden;
             txtListThumbName.Text = "-";
@@ -131,6 +130,13 @@ namespace VideoMizer2
             txtListThumbDuration.Text = "-";
             txtListThumbVideo.Text = "-";
             txtListThumbAudio.Text = "-";
+        }
+
+        /// ---------------------------------------------------------------------------------
+        private void listViewVideoDVD_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            // Reset thumbnail display
+            ResetListThumb();
 
             // Selected item display
             try
@@ -1160,13 +1166,7 @@ namespace VideoMizer2
             gridPlayer.Visibility = Visibility.Collapsed;
 
             // VIDEO
-            imgListThumb.Source = new BitmapImage(new Uri("pack://application:,,,/Images/Main/no_preview.png"));
-            borderThumbAudio.Visibility = Visibility.Hidden;
-            txtListThumbName.Text = "-";
-            txtListThumbFormat.Text = "-";
-            txtListThumbDuration.Text = "-";
-            txtListThumbVideo.Text = "-";
-            txtListThumbAudio.Text = "-";
+            ResetListThumb();
 
             // thumb generation abort
             if (bgTimelineLoader.IsBusy)
