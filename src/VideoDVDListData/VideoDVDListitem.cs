@@ -101,7 +101,7 @@ namespace VideoDVDListData
 
         public override string ToString()
         {
-            return (this.filename.ToString());
+            return this.filename;
         }
 
         public System.Windows.Visibility Visibility

@@ -22,5 +22,19 @@ namespace VideoMizer2.Tests
             Assert.Single(helper.GetRegistyMultiString("Services", "Exclude"), s => s == sNoticeID);
             Assert.False(helper.ExistsInRegistyMultiString("Services", "Exclude", sOtherID));
         }
+
+        [Fact]
+        public void IntegerReadsDefaultUntilStoredAndStaysInItsSection()
+        {
+            AppHelper helper = AppHelper.Instance;
+            string sSection = "Test" + Guid.NewGuid().ToString("N");
+            string sKey = Guid.NewGuid().ToString("N");
+
+            Assert.Equal(7, helper.GetRegistyInt(sSection, sKey, 7));
+            helper.SetRegistyInt(sSection, sKey, 3);
+
+            Assert.Equal(3, helper.GetRegistyInt(sSection, sKey, 7));
+            Assert.Equal(7, helper.GetRegistyInt(null, sKey, 7));
+        }
     }
 }

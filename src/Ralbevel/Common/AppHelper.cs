@@ -88,10 +88,12 @@ namespace Ralbevel.Common
                 string regkey = string.Empty;
                 // Creates each level in turn: "Software", then "Software\X", then "Software\X\Y".
                 // Path.Combine joins with '\', the registry separator. Only the key from the last
-                // pass is kept.
+                // pass is kept; each earlier one is closed.
                 foreach (string section in this.registryPath.Split(new char[] { '\\' }))
                 {
                     regkey = Path.Combine(regkey, section);
+                    if (currentUserRegistryKey != null)
+                        currentUserRegistryKey.Close();
                     currentUserRegistryKey = Registry.CurrentUser.CreateSubKey(regkey, RegistryKeyPermissionCheck.Default);
                 }
             }
@@ -249,36 +251,21 @@ namespace Ralbevel.Common
             return GetRegistyValue(section, key, RegistryValueKind.String, defaultValue) as string;
         }
 
-        /// <summary>
-        /// Works on the application key only. The value must already exist as a String; if it has
-        /// another kind, nothing is written and a trace line is logged.
-        /// </summary>
         public void SetRegistyString(string section, string key, string value)
         {
-            RegistryKey regkey = this.currentUserRegistryKey;
-            if (regkey.GetValueKind(key) == RegistryValueKind.String)
-                regkey.SetValue(key, value, RegistryValueKind.String);
-            else
-                Trace.WriteLine(string.Format("Error writing to registry. Key={0} value={1}", key, value));
+            SetRegistyValue(section, key, RegistryValueKind.String, value);
         }
 
         public int GetRegistyInt(string section, string key, int defaultValue = 0)
         {
-            RegistryKey regkey = this.currentUserRegistryKey;
-            // A DWord comes back boxed as an int, so the cast holds once the kind has been
-            // checked.
-            if (regkey.GetValueKind(key) == RegistryValueKind.DWord)
-                return (int)regkey.GetValue(key, defaultValue);
-            return defaultValue;
+            // A DWord comes back boxed as an int; an absent value or another kind gives
+            // defaultValue.
+            return (int)GetRegistyValue(section, key, RegistryValueKind.DWord, defaultValue);
         }
 
         public void SetRegistyInt(string section, string key, int value)
         {
-            RegistryKey regkey = this.currentUserRegistryKey;
-            if (regkey.GetValueKind(key) == RegistryValueKind.DWord)
-                regkey.SetValue(key, value, RegistryValueKind.DWord);
-            else
-                Trace.WriteLine(string.Format("Error writing to registry. Key={0} value={1}", key, value));
+            SetRegistyValue(section, key, RegistryValueKind.DWord, value);
         }
 
         #endregion
