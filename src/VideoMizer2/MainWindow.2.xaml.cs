@@ -60,7 +60,7 @@ namespace VideoMizer2
                     {
                         string curPath = System.Environment.GetCommandLineArgs()[i];
                         FileInfo tempInfo = new FileInfo(curPath);
-                        if (tempInfo.Exists &&
+                        if (tempInfo.Exists && tempInfo.Extension != "" &&
                             ucConvertVideo.stdFileFilter.Contains(tempInfo.Extension.ToLower()))
                         {
                             cmdVideoArray.Add(curPath);
@@ -68,7 +68,6 @@ namespace VideoMizer2
                     }
                     catch (Exception)
                     {
-                        cmdVideoArray = null;
                     }
                 }
             }
@@ -92,6 +91,7 @@ namespace VideoMizer2
                 g_sAppLastLangXmlPath = (string)keyRoot.GetValue("LastLangPath");
             }
             catch { }
+            keyRoot.Close();
 
             // find translation files ======================================================
 
@@ -104,7 +104,8 @@ namespace VideoMizer2
                 {
                     g_sAppLastLangXmlPath = g_sAppInstallLangXmlPath;
                 }
-                SelectLocXML(g_sAppLastLangXmlPath);
+                if (g_sAppLastLangXmlPath != null)
+                    SelectLocXML(g_sAppLastLangXmlPath);
             }
             catch
             {
@@ -145,7 +146,7 @@ namespace VideoMizer2
             int clipduration = 0;
             try
             {
-                lastdate = (string)keySta.GetValue("InstallDate");
+                lastdate = (string)keySta.GetValue("InstallDate", lastdate);
                 startcount = (int)keySta.GetValue("StartCount");
                 // The registry count is increased, but the number shown is the one read before the
                 // increment.
@@ -165,6 +166,7 @@ namespace VideoMizer2
                 keySta.SetValue("ClipCount", 0, RegistryValueKind.DWord);
                 keySta.SetValue("ClipDuration", 0, RegistryValueKind.DWord);
             }
+            keySta.Close();
             ucConvertVideo.txtStatisticDate.Text = lastdate;
             ucConvertVideo.txtStatisticStarts.Text = startcount.ToString();
 
@@ -415,6 +417,7 @@ namespace VideoMizer2
                 keySta.SetValue("ClipCount", ucConvertProgress.iClipCount, RegistryValueKind.DWord);
                 keySta.SetValue("ClipDuration", ucConvertProgress.iClipDuration / 60, RegistryValueKind.DWord);
             }
+            keySta.Close();
 
             // Save last language
             String sRegKeyPath = g_sAppRegKey;
@@ -424,6 +427,7 @@ namespace VideoMizer2
                 keyRoot.SetValue("LastLangPath", g_sAppLastLangXmlPath);
             }
             catch { }
+            keyRoot.Close();
 
             // Saved before the controls are closed, while the window still has its size and
             // handle.

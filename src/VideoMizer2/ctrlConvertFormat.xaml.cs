@@ -111,6 +111,7 @@ namespace VideoMizer2
                 comboKeepResolution.SelectedIndex = (int)tmpKey.GetValue("KeepResolution");
 
                 TextboxConvertPath.Text = (string)tmpKey.GetValue("Path");
+                tmpKey.Close();
             }
             catch
             {
@@ -138,6 +139,7 @@ namespace VideoMizer2
                 tmpKey.SetValue("KeepResolution", (int)comboKeepResolution.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
 
                 tmpKey.SetValue("Path", (string)TextboxConvertPath.Text);
+                tmpKey.Close();
             }
         }
 
@@ -170,6 +172,7 @@ namespace VideoMizer2
             // The split size is not stored here. It returns to None whenever the profile is
             // synced.
             tmpKey.SetValue("Path", (string)TextboxConvertPath.Text);
+            tmpKey.Close();
         }
 
         void SyncVideoProfile()

@@ -109,6 +109,7 @@ namespace VideoMizer2
 
 				holderRotate.bUseRotateUserDef = (bool)checkRotateVideo.IsChecked;
 				holderRotate.iRotateAngleUserDef = (int)rkey.GetValue("RotateAngle");
+				rkey.Close();
 			}
 			catch (Exception)
 			{
@@ -132,6 +133,7 @@ namespace VideoMizer2
 
 				rkey.SetValue("Rotate", BoolToInt((bool)checkRotateVideo.IsChecked), RegistryValueKind.DWord);
 				rkey.SetValue("RotateAngle", holderRotate.iRotateAngle, RegistryValueKind.DWord);
+				rkey.Close();
 			}
 
 			// 'Set on' globals are used from here on - not user-set globals!
@@ -347,7 +349,7 @@ namespace VideoMizer2
 			{
 				// This is a substring test against the dialog filter text, not a list lookup. Here
 				// the extension keeps its dot, for example ".mp4".
-				if (stdFileFilter.Contains(f.Extension.ToLower()))
+				if (f.Extension != "" && stdFileFilter.Contains(f.Extension.ToLower()))
 				{
 					string inputFile = f.FullName;
 					sInputFileArray.Add(inputFile);
@@ -492,9 +494,14 @@ namespace VideoMizer2
 			if (sInputFileArray.Count <= 0)
 				return;
 
-            // Loader working?
+            // Loader working? The running file's completion then starts the new run at its
+            // first file, in a new loader window.
             if (bgItemLoader.IsBusy == true)
+            {
+                loaderWindow.Close();
+                itemLoaderCurFileIndex = -1;
                 return;
+            }
 
 			// Open loader window
 			if (itemLoaderCurFileIndex == 0)
@@ -538,7 +545,7 @@ namespace VideoMizer2
 		private void bgItemLoader_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
 		{
 			// Add item
-			VideoFileListData.VideoFileListItem item = (VideoFileListData.VideoFileListItem)e.Result;
+			VideoFileListData.VideoFileListItem item = e.Error == null ? (VideoFileListData.VideoFileListItem)e.Result : null;
 			// Items finished after a cancel are dropped. The LoadItems call below then sees the
 			// flag and stops.
 			if (item != null && bCancelLoader == false)

@@ -511,6 +511,8 @@ namespace VideoMizer2
         {
             cutSlider.LowerValue = cutSlider.Minimum;
             cutSlider.UpperValue = cutSlider.Maximum;
+            dStartPosition = cutSlider.LowerValue;
+            dStopPosition = cutSlider.UpperValue;
 
             txtCutTimeStart.Text = "";
             txtCutTimeStop.Text = "";
@@ -1034,6 +1036,7 @@ namespace VideoMizer2
 
             myRegKey1.SetValue("AutoColor", BoolToInt(checkAutoColor.IsChecked.Value), RegistryValueKind.DWord);//dword
             myRegKey1.SetValue("HDR", BoolToInt(checkHDR.IsChecked.Value), RegistryValueKind.DWord);//dword
+            myRegKey1.Close();
 
             //userdef
             holderOptimize.bUseOptimizeUserDef = (Boolean)(checkOptimizeVideo.IsChecked);

@@ -140,6 +140,7 @@ namespace VideoMizer2
                 // unaffected.
                 RegistryKey myKey = Registry.CurrentUser.OpenSubKey(sRegKey, false);
                 sLastFileDir = (string)myKey.GetValue("LastFilePath");
+                myKey.Close();
             }
             catch
             {
@@ -149,6 +150,7 @@ namespace VideoMizer2
             {
                 RegistryKey myKey = Registry.CurrentUser.OpenSubKey(sRegKey, false);
                 sLastFolderDir = (string)myKey.GetValue("LastFolderPath");
+                myKey.Close();
             }
             catch
             {
@@ -158,6 +160,7 @@ namespace VideoMizer2
             {
                 RegistryKey myKey = Registry.CurrentUser.OpenSubKey(sRegKey, false);
                 sLastBlurayDir = (string)myKey.GetValue("LastBlurayPath");
+                myKey.Close();
             }
             catch
             {
@@ -167,6 +170,7 @@ namespace VideoMizer2
             {
                 RegistryKey myKey = Registry.CurrentUser.OpenSubKey(sRegKey, false);
                 sLastDVDDir = (string)myKey.GetValue("LastDVDPath");
+                myKey.Close();
             }
             catch
             {
@@ -193,6 +197,7 @@ namespace VideoMizer2
                 {
                     mainWindow.mainMenu_DualView.IsChecked = true;
                 }
+                myNewKey.Close();
             }
             catch
             {
@@ -202,6 +207,7 @@ namespace VideoMizer2
                 RegistryKey myKey = Registry.CurrentUser.CreateSubKey(sRegKey);
                 myKey.SetValue("SingleView", BoolToInt(radioSingleView.IsChecked.Value), RegistryValueKind.DWord);
                 myKey.SetValue("SplitView", BoolToInt(radioSplitView.IsChecked.Value), RegistryValueKind.DWord);
+                myKey.Close();
             }
 
             LoadSettings();
@@ -264,6 +270,7 @@ namespace VideoMizer2
             catch
             {
             }
+            myKey.Close();
 
             SaveSettings();
         }

@@ -210,6 +210,7 @@ namespace VideoMizer2
         regKey.SetValue("ConvertOnly", BoolToInt(this.checkBoxConvertOnly.IsChecked.Value), RegistryValueKind.DWord);
         regKey.SetValue("ConvOnlyValue", (int)this.sliderConvert.Value, RegistryValueKind.DWord);
       }
+      regKey.Close();
     }
 
 
@@ -256,6 +257,7 @@ namespace VideoMizer2
 
       regKey.SetValue("ConvertOnly", BoolToInt(this.checkBoxConvertOnly.IsChecked.Value), RegistryValueKind.DWord);
       regKey.SetValue("ConvOnlyValue", (int)this.sliderConvert.Value, RegistryValueKind.DWord);
+      regKey.Close();
     }
 
 

@@ -32,6 +32,7 @@ namespace VideoMizer2
             {
                 RegistryKey key = Registry.CurrentUser.OpenSubKey(registryKey);
                 languageID = key.GetValue("LanguageId").ToString();
+                key.Close();
             }
             catch
             {
@@ -55,6 +56,7 @@ namespace VideoMizer2
             {
                 RegistryKey key = Registry.CurrentUser.OpenSubKey(registryKey);
                 sNotifierURL = key.GetValue("NotifierURL").ToString();
+                key.Close();
             }
             catch
             {

@@ -156,7 +156,7 @@ namespace VideoMizer2
         {
             if (this.CheckAccess())
             {
-                if (e.Cancelled == true)
+                if (e.Cancelled == true || e.Error != null)
                 {
                     mainWindow.g_sUpdateInstaller = null;
 
