@@ -57,8 +57,8 @@ namespace VideoMizer2
 
 		public bool bUseStabilizeUserDef;
 		public bool bAutoStabilizeUserDef;
-		public int iStabilizeModeUserDef;
-		public int iStabilizeStrengthUserDef = 1;
+		public int iStabilizeModeUserDef = 1;
+		public int iStabilizeStrengthUserDef;
 		public int iFeatureCountUserDef = 128;
 		public bool bDrawMotionUserDef;
 		public bool bResizeUserDef;

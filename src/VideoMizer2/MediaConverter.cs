@@ -170,12 +170,12 @@ namespace VideoMizer2
 
                 try
                 {
-                    // Errors from AddJob are caught and discarded, so the caller cannot tell
-                    // whether the job was queued.
+                    // Errors from AddJob are reported through the error event.
                     oBatchEncoder.AddJob(oBatchJob);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    OnBatchEncoderError(0, e.Message);
                 }
             }
             else
@@ -522,8 +522,9 @@ namespace VideoMizer2
                 {
                     oBatchEncoder.AddJob(oBatchJob);
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    OnBatchEncoderError(0, e.Message);
                 }
             }
             else
@@ -876,8 +877,9 @@ namespace VideoMizer2
             {
                 oBatchEncoder.AddJob(oBatchJob);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                OnBatchEncoderError(0, e.Message);
             }
         }        
         /// <summary>
@@ -939,8 +941,9 @@ namespace VideoMizer2
             {
                 oBatchEncoder.AddJob(oBatchJob);
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                OnBatchEncoderError(0, e.Message);
             }
         }        
         public void Run()
@@ -984,7 +987,7 @@ namespace VideoMizer2
             MediaConverterStartEventArgs e = new MediaConverterStartEventArgs();
             if (OnMediaConverterStart != null)
             {
-                OnMediaConverterStart(this, null);
+                OnMediaConverterStart(this, e);
             }
         }
         private void OnBatchEncoderStop(int hrCode)

@@ -720,7 +720,7 @@ namespace VideoMizer2
             }
 
             // Bitrate berechnen
-            if (iVideoBitrate == 0)
+            if (iVideoBitrate == 0 && iFileBitrate > iAudioBitrate)
             {
                 iVideoBitrate = (UInt32)iFileBitrate - iAudioBitrate;
                 sVideoBitrate = iVideoBitrate.ToString() + " kbps";
@@ -1069,8 +1069,8 @@ namespace VideoMizer2
                 string strMetaTitle = null;
                 // On an optical drive the volume label names the disc. Elsewhere the name two
                 // directory levels above the folder is used, e.g. D:\Movies\MyFilm\VIDEO_TS gives
-                // "Movies". The folder must therefore lie at least two levels below the drive
-                // root, or Parent is null.
+                // "Movies". A path with no grandparent, such as D:\VIDEO_TS.IFO, uses its
+                // parent's name.
                 if (drive.DriveType == DriveType.CDRom)
                 {
                     strMetaTitle = drive.VolumeLabel;
@@ -1078,7 +1078,7 @@ namespace VideoMizer2
                 else
                 {
                     DirectoryInfo di = new DirectoryInfo(mediaId);
-                    strMetaTitle = di.Parent.Parent.Name;
+                    strMetaTitle = di.Parent.Parent != null ? di.Parent.Parent.Name : di.Parent.Name;
 
                 }
                 newItem1.FileName = (strMetaTitle + " Title " + (i + 1));

@@ -758,7 +758,7 @@ namespace VideoMizer2
                 // sample and colour depth.
                 oPlayer.GetSnapshotInfo(out lSize, out lSamplesX, out lSamplesY, out lPitch, out lBPS, out lColorDepth);
 
-                IntPtr memBuffer = Marshal.AllocHGlobal(lSize);
+                IntPtr memBuffer = IntPtr.Zero;
                 PixelFormat aPixelFormat;
 
                 // Depth 15 means RGB555 held in 16 bits, and 16 means RGB565. Any other depth
@@ -797,6 +797,7 @@ namespace VideoMizer2
                 string lsFilename = output;
 
                 bitmap.Save(lsFilename, ImageFormat.Jpeg);
+                bitmap.Dispose();
             }
             catch
             {

@@ -150,7 +150,10 @@ namespace VideoMizer2
                 ConvertDVDList();
             }
 
-            // The start time is taken after the first item has been queued and run.
+            // The start time is taken after the first item has been queued and run, unless the
+            // run has already finished.
+            if (!bConverting)
+                return;
             dtConStartTime = System.DateTime.Now;
             String sSec = String.Format("{0:D2}", dtConStartTime.Second);
             String sMin = String.Format("{0:D2}", dtConStartTime.Minute);
@@ -382,6 +385,9 @@ namespace VideoMizer2
                         wnd0.ShowDialog();
                     }
                     catch (Exception) { }
+                    bConverting = false;
+                    mainWindow.btnProgressCancel.Visibility = Visibility.Hidden;
+                    mainWindow.btnProgressDone.Visibility = Visibility.Visible;
                     return;
                 }
 
@@ -421,13 +427,12 @@ namespace VideoMizer2
                 // add file to converter
                 double dStartTime = 0;
                 double dStopTime = 0;
-                // Without chapters, the title window comes from the item's start and duration.
-                // Integer division by 10000000 drops the remainder before the value becomes a
-                // double, so 25000000 gives 2, not 2.5. Items with chapters pass 0 and -1 instead.
+                // Without chapters, the title window comes from the item's start and duration,
+                // in seconds, so 25000000 gives 2.5. Items with chapters pass 0 and -1 instead.
                 if (curitem.iNumberOfChapters == 0)
                 {
-                    dStartTime = curitem.lStartTime / 10000000;
-                    dStopTime = (curitem.lStartTime + curitem.lDuration) / 10000000;
+                    dStartTime = curitem.lStartTime / 10000000.0;
+                    dStopTime = (curitem.lStartTime + curitem.lDuration) / 10000000.0;
                 }
                 else
                 {
@@ -594,6 +599,9 @@ namespace VideoMizer2
                         wnd0.ShowDialog();
                     }
                     catch (Exception) { }
+                    bConverting = false;
+                    mainWindow.ucConvertVideo.btnStabilizePreview.Visibility = Visibility.Visible;
+                    mainWindow.ucConvertVideo.btnStabilizeCancel.Visibility = Visibility.Hidden;
                     return;
                 }
 
@@ -604,12 +612,11 @@ namespace VideoMizer2
                 // add file to converter
                 double dStartTime = 0;
                 double dStopTime = 0;
-                // Same window rule as the list conversion. Whole-number truncation applies before
-                // the conversion to double.
+                // Same window rule as the list conversion.
                 if (item0.iNumberOfChapters == 0)
                 {
-                    dStartTime = item0.lStartTime / 10000000;
-                    dStopTime = (item0.lStartTime + item0.lDuration) / 10000000;
+                    dStartTime = item0.lStartTime / 10000000.0;
+                    dStopTime = (item0.lStartTime + item0.lDuration) / 10000000.0;
                 }
                 else
                 {
