@@ -1068,9 +1068,9 @@ namespace VideoMizer2
                 DriveInfo drive = new DriveInfo(mediaId);
                 string strMetaTitle = null;
                 // On an optical drive the volume label names the disc. Elsewhere the name two
-                // directory levels above the folder is used, e.g. D:\Movies\MyFilm\VIDEO_TS gives
-                // "Movies". A path with no grandparent, such as D:\VIDEO_TS.IFO, uses its
-                // parent's name.
+                // directory levels above the opened file is used, e.g. D:\MyFilm\VIDEO_TS\VIDEO_TS.IFO
+                // gives "MyFilm". A path with no grandparent, such as D:\VIDEO_TS.IFO or D:\MyFilm.iso,
+                // uses its parent's name.
                 if (drive.DriveType == DriveType.CDRom)
                 {
                     strMetaTitle = drive.VolumeLabel;
