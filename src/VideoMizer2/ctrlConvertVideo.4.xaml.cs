@@ -1372,6 +1372,7 @@ namespace VideoMizer2
             myRegKey1.SetValue("Translation", BoolToInt(radioStabTranslation.IsChecked.Value), RegistryValueKind.DWord);//dword
             myRegKey1.SetValue("StabilizeQuality", stabilizeQualitySlider.Value, RegistryValueKind.DWord);//dword
             myRegKey1.SetValue("StabilizeResize", BoolToInt(checkStabilizeResize.IsChecked.Value), RegistryValueKind.DWord);//dword
+            myRegKey1.Close();
 
             //userdef
             holderStabilize.bUseStabilizeUserDef = (Boolean)(checkStabilizeVideo.IsChecked);
@@ -1585,6 +1586,7 @@ namespace VideoMizer2
 
             myRegKey1.SetValue("Rotate", BoolToInt(checkRotateVideo.IsChecked.Value), RegistryValueKind.DWord);//dword
             myRegKey1.SetValue("RotateAngle", holderRotate.iRotateAngle, RegistryValueKind.DWord);//dword
+            myRegKey1.Close();
 
             //userdef
             holderRotate.bUseRotateUserDef = (Boolean)(checkRotateVideo.IsChecked);
