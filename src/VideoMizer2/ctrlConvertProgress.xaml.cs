@@ -259,8 +259,8 @@ namespace VideoMizer2
                     sOutFile = curitem.FileName + sCustom;
 
                 // add file to encoder
-                int iTimeOutDelay = 128;
-                bool bAudioOnly = false;
+                int iStabFeatureCount = 128;
+                bool bStabDrawMotion = false;
                 
                 bool bResize = false;
                 // Without auto format the output is always resized; with it, the item decides.
@@ -269,13 +269,13 @@ namespace VideoMizer2
                 else
                     bResize = curitem.bResize;
 
-                bool bRestart = false;
-                int iRestartTimespan = 0;
-                bool bDeInterlace = false;
-                int iCropLeftTop = 0;
-                int iCropRightBottom = 0;
-                int iSampleMode = 1;
-                bool bUseVBA = false;
+                bool b2Dto3D = false;
+                int i3DMode = 0;
+                bool b3DFlip = false;
+                int i3DBrightness = 0;
+                int i3DDepth = 0;
+                int i3DFrames = 1;
+                bool b3DNoFlow = false;
                 int iRotateAngle = curitem.Angle;
                 // An angle is passed only when rotation is enabled for the item.
                 if (curitem.UseRotate == false)
@@ -320,8 +320,8 @@ namespace VideoMizer2
                 cEncoder.AddVideoFile(bKeepName, curitem.FileLink, sOutFile, sOutPath, mainWindow.ucConvertFormat.g_sExtension, 
                     mainWindow.ucConvertFormat.g_sProfile, dTimeSkipStart, dTimeSkipEnd, 
                     curitem.UseOptimize, curitem.OptimizeValue, curitem.AutoColor, iRotateAngle, curitem.UseStabilize, curitem.StabilizeMode, curitem.StabilizeStrength,
-                    iTimeOutDelay, iCurrentPass, bAudioOnly, bResize, null, bRestart, iRestartTimespan,
-                    bDeInterlace, iCropLeftTop, iCropRightBottom, iSampleMode, bUseVBA);
+                    iStabFeatureCount, iCurrentPass, bStabDrawMotion, bResize, null, b2Dto3D, i3DMode,
+                    b3DFlip, i3DBrightness, i3DDepth, i3DFrames, b3DNoFlow);
 
                 iSelectedCur++;
                 iClipCount++;
@@ -443,21 +443,21 @@ namespace VideoMizer2
                 int iLanguageID = (int)curitem.ColLanguageIDs[curitem.iSelectedLanguage];
                 int iSubpictureID = (int)curitem.ColSubpictureIDs[curitem.iSelectedSubpicture];
 
-                int iTimeOutDelay = 128;
-                bool bAudioOnly = false;
+                int iStabFeatureCount = 128;
+                bool bStabDrawMotion = false;
                 bool bResize = false;
                 if (mainWindow.ucConvertFormat.checkAutoFormat.IsChecked == false)
                     bResize = true;
                 else
                     bResize = curitem.bResize;
 
-                bool bRestart = false;
-                int iRestartTimespan = 0;
-                bool bDeInterlace = false;
-                int iCropLeftTop = 0;
-                int iCropRightBottom = 0;
-                int iSampleMode = 1;
-                bool bUseVBA = false;
+                bool b2Dto3D = false;
+                int i3DMode = 0;
+                bool b3DFlip = false;
+                int i3DBrightness = 0;
+                int i3DDepth = 0;
+                int i3DFrames = 1;
+                bool b3DNoFlow = false;
                 int iRotateAngle = curitem.Angle;
                 if (curitem.UseRotate == false)
                     iRotateAngle = 0;
@@ -498,8 +498,8 @@ namespace VideoMizer2
                     iLanguageID, iSubpictureID, sOutFile, 
                     mainWindow.ucConvertFormat.g_sExtension, mainWindow.ucConvertFormat.g_sProfile, dTimeSkipStart, dTimeSkipEnd, 
                     curitem.UseOptimize, curitem.OptimizeValue, curitem.AutoColor, iRotateAngle, curitem.UseStabilize, curitem.StabilizeMode, curitem.StabilizeStrength,
-                    iTimeOutDelay, iCurrentPass, bAudioOnly, bResize, null, bRestart, iRestartTimespan,
-                    bDeInterlace, iCropLeftTop, iCropRightBottom, iSampleMode, bUseVBA);
+                    iStabFeatureCount, iCurrentPass, bStabDrawMotion, bResize, null, b2Dto3D, i3DMode,
+                    b3DFlip, i3DBrightness, i3DDepth, i3DFrames, b3DNoFlow);
 
                 iSelectedCur++;
                 iClipCount++;
@@ -530,28 +530,27 @@ namespace VideoMizer2
             if (curitem != null && !bConvertCanceled)
             {
                 bConvertCanceled = false;
-                VideoFileListData.VideoFileListItem item0 = curitem;
 
-                string sOutFile = item0.FileName;
+                string sOutFile = curitem.FileName;
 
                 // Preview uses its own profile with resize on and no trimming. The StabID is
                 // passed so the stabilisation run can be tied to this preview.
                 mainWindow.ucConvertFormat.SetPreviewProfile();
 
                 //add file to encoder
-                int iTimeOutDelay = 128;
-                bool bAudioOnly = false;
+                int iStabFeatureCount = 128;
+                bool bStabDrawMotion = false;
                 bool bResize = true;
-                bool bRestart = false;
-                int iRestartTimespan = 0;
-                bool bDeInterlace = false;
-                int iCropLeftTop = 0;
-                int iCropRightBottom = 0;
-                int iSampleMode = 1;
-                bool bUseVBA = false;
+                bool b2Dto3D = false;
+                int i3DMode = 0;
+                bool b3DFlip = false;
+                int i3DBrightness = 0;
+                int i3DDepth = 0;
+                int i3DFrames = 1;
+                bool b3DNoFlow = false;
 
-                int iRotateAngle = item0.Angle;
-                if (item0.UseRotate == false)
+                int iRotateAngle = curitem.Angle;
+                if (curitem.UseRotate == false)
                     iRotateAngle = 0;
 
                 string sOutPath = mainWindow.ucConvertFormat.TextboxConvertPath.Text;
@@ -560,12 +559,12 @@ namespace VideoMizer2
                 double dTimeSkipEnd = 0.0;
 
                 // Kept so a cancelled preview can remove the log folder named after this ID.
-                sCurStabID = item0.StabID;
-                cEncoder.AddVideoFile(false, item0.FileLink, sOutFile, sOutPath, mainWindow.ucConvertFormat.g_sExtension, 
+                sCurStabID = curitem.StabID;
+                cEncoder.AddVideoFile(false, curitem.FileLink, sOutFile, sOutPath, mainWindow.ucConvertFormat.g_sExtension, 
                     mainWindow.ucConvertFormat.g_sProfile, dTimeSkipStart, dTimeSkipEnd, 
-                    item0.UseOptimize, item0.OptimizeValue, item0.AutoColor, iRotateAngle, item0.UseStabilize, item0.StabilizeMode, item0.StabilizeStrength,
-                    iTimeOutDelay, iCurrentPass, bAudioOnly, bResize, item0.StabID, bRestart, iRestartTimespan,
-                    bDeInterlace, iCropLeftTop, iCropRightBottom, iSampleMode, bUseVBA);
+                    curitem.UseOptimize, curitem.OptimizeValue, curitem.AutoColor, iRotateAngle, curitem.UseStabilize, curitem.StabilizeMode, curitem.StabilizeStrength,
+                    iStabFeatureCount, iCurrentPass, bStabDrawMotion, bResize, curitem.StabID, b2Dto3D, i3DMode,
+                    b3DFlip, i3DBrightness, i3DDepth, i3DFrames, b3DNoFlow);
 
                 try
                 {
@@ -584,10 +583,9 @@ namespace VideoMizer2
             if (curitem != null && !bConvertCanceled)
             {
                 bConvertCanceled = false;
-                VideoDVDListData.VideoDVDListItem item0 = curitem;
 
                 //check dvd drive
-                FileInfo fiImageFile = new FileInfo(item0.FileLink);
+                FileInfo fiImageFile = new FileInfo(curitem.FileLink);
                 // The preview needs the same source check as a conversion.
                 if (!fiImageFile.Exists)
                 {
@@ -605,7 +603,7 @@ namespace VideoMizer2
                     return;
                 }
 
-                string sOutFile = item0.FileName;
+                string sOutFile = curitem.FileName;
 
                 mainWindow.ucConvertFormat.SetPreviewProfile();
 
@@ -613,10 +611,10 @@ namespace VideoMizer2
                 double dStartTime = 0;
                 double dStopTime = 0;
                 // Same window rule as the list conversion.
-                if (item0.iNumberOfChapters == 0)
+                if (curitem.iNumberOfChapters == 0)
                 {
-                    dStartTime = item0.lStartTime / 10000000.0;
-                    dStopTime = (item0.lStartTime + item0.lDuration) / 10000000.0;
+                    dStartTime = curitem.lStartTime / 10000000.0;
+                    dStopTime = (curitem.lStartTime + curitem.lDuration) / 10000000.0;
                 }
                 else
                 {
@@ -624,22 +622,22 @@ namespace VideoMizer2
                     dStopTime = -1;
                 }
 
-                int iLanguageID = (int)item0.ColLanguageIDs[item0.iSelectedLanguage];
-                int iSubpictureID = (int)item0.ColSubpictureIDs[item0.iSelectedSubpicture];
+                int iLanguageID = (int)curitem.ColLanguageIDs[curitem.iSelectedLanguage];
+                int iSubpictureID = (int)curitem.ColSubpictureIDs[curitem.iSelectedSubpicture];
 
-                int iTimeOutDelay = 128;
-                bool bAudioOnly = false;
+                int iStabFeatureCount = 128;
+                bool bStabDrawMotion = false;
                 bool bResize = true;
-                bool bRestart = false;
-                int iRestartTimespan = 0;
-                bool bDeInterlace = false;
-                int iCropLeftTop = 0;
-                int iCropRightBottom = 0;
-                int iSampleMode = 1;
-                bool bUseVBA = false;
+                bool b2Dto3D = false;
+                int i3DMode = 0;
+                bool b3DFlip = false;
+                int i3DBrightness = 0;
+                int i3DDepth = 0;
+                int i3DFrames = 1;
+                bool b3DNoFlow = false;
 
-                int iRotateAngle = item0.Angle;
-                if (item0.UseRotate == false)
+                int iRotateAngle = curitem.Angle;
+                if (curitem.UseRotate == false)
                     iRotateAngle = 0;
 
                 string sOutPath = mainWindow.ucConvertFormat.TextboxConvertPath.Text;
@@ -647,14 +645,14 @@ namespace VideoMizer2
                 double dTimeSkipStart = 0.0;
                 double dTimeSkipEnd = 0.0;
 
-                sCurStabID = item0.StabID;
-                cEncoder.AddVideoDVD(false, item0.FileLink, item0.iTitle, sOutPath,
+                sCurStabID = curitem.StabID;
+                cEncoder.AddVideoDVD(false, curitem.FileLink, curitem.iTitle, sOutPath,
                     dStartTime, dStopTime, iLanguageID, iSubpictureID,
                     sOutFile, mainWindow.ucConvertFormat.g_sExtension, 
                     mainWindow.ucConvertFormat.g_sProfile, dTimeSkipStart, dTimeSkipEnd, 
-                    item0.UseOptimize, item0.OptimizeValue, item0.AutoColor, iRotateAngle, item0.UseStabilize, item0.StabilizeMode, item0.StabilizeStrength,
-                    iTimeOutDelay, iCurrentPass, bAudioOnly, bResize, item0.StabID, bRestart, iRestartTimespan,
-                    bDeInterlace, iCropLeftTop, iCropRightBottom, iSampleMode, bUseVBA);
+                    curitem.UseOptimize, curitem.OptimizeValue, curitem.AutoColor, iRotateAngle, curitem.UseStabilize, curitem.StabilizeMode, curitem.StabilizeStrength,
+                    iStabFeatureCount, iCurrentPass, bStabDrawMotion, bResize, curitem.StabID, b2Dto3D, i3DMode,
+                    b3DFlip, i3DBrightness, i3DDepth, i3DFrames, b3DNoFlow);
 
                 try
                 {
@@ -937,11 +935,11 @@ namespace VideoMizer2
                     try
                     {
                         FileInfo newFile = new FileInfo(this.sCurConvertPath);
-                        VideoFileListData.VideoFileListItem item0 = 
-                            (VideoFileListData.VideoFileListItem)((ObservableCollection<VideoFileListData.VideoFileListItem>)mainWindow.ucConvertVideo.listViewVideoFiles.ItemsSource)[iCurConvertIndex];
-                        newFile.CreationTime = item0.CreateTime;
-                        newFile.LastWriteTime = item0.WriteTime;
-                        newFile.LastAccessTime = item0.AccessTime;
+                        VideoFileListData.VideoFileListItem curitem = 
+                            ((ObservableCollection<VideoFileListData.VideoFileListItem>)mainWindow.ucConvertVideo.listViewVideoFiles.ItemsSource)[iCurConvertIndex];
+                        newFile.CreationTime = curitem.CreateTime;
+                        newFile.LastWriteTime = curitem.WriteTime;
+                        newFile.LastAccessTime = curitem.AccessTime;
                     }
                     catch (Exception) { }
                 }
