@@ -877,7 +877,7 @@ namespace VideoMizer2
         {
             // Math.Log is the natural log. vol 100 gives 0, vol 50 gives about -6.93, and vol 0
             // gives negative infinity.
-            double val = 10 * Math.Log((double)((double)vol / 100.0));
+            double val = 10 * Math.Log(vol / 100.0);
             try
             {
                 oPlayer.SetVolume(val);

@@ -119,26 +119,26 @@ namespace VideoMizer2
                 // is then written out as the stored defaults, so the next start finds every value
                 // present.
                 RegistryKey tmpKey = Registry.CurrentUser.CreateSubKey(stdRegKey);
-                tmpKey.SetValue("AutoFormat", (int)BoolToInt((bool)this.checkAutoFormat.IsChecked), Microsoft.Win32.RegistryValueKind.DWord);
-                tmpKey.SetValue("Profile", (int)comboProfile.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-                tmpKey.SetValue("In2Out", (int)comboIn2Out.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("AutoFormat", BoolToInt((bool)this.checkAutoFormat.IsChecked), Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("Profile", comboProfile.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("In2Out", comboIn2Out.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
 
                 tmpKey.SetValue("ConvertQuality", convertQualitySlider.Value, Microsoft.Win32.RegistryValueKind.DWord);
-                tmpKey.SetValue("AspectRatio", (int)comboAspectRatio.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-                tmpKey.SetValue("Resolution", (int)comboScreensize.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("AspectRatio", comboAspectRatio.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("Resolution", comboScreensize.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
                 tmpKey.SetValue("VideoBitrate", videorateSlider.Value, Microsoft.Win32.RegistryValueKind.DWord);
-                tmpKey.SetValue("Framerate", (int)comboFramerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-                tmpKey.SetValue("StretchMode", (int)comboStretch.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-                tmpKey.SetValue("ResizeMode", (int)comboResizeMode.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("Framerate", comboFramerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("StretchMode", comboStretch.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("ResizeMode", comboResizeMode.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
 
-                tmpKey.SetValue("Channels", (int)comboChannels.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-                tmpKey.SetValue("AudioBitrate", (int)comboAudioBitrate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-                tmpKey.SetValue("Samplerate", (int)comboSamplerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("Channels", comboChannels.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("AudioBitrate", comboAudioBitrate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("Samplerate", comboSamplerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
 
-                tmpKey.SetValue("KeepFramerate", (int)comboKeepFramerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-                tmpKey.SetValue("KeepResolution", (int)comboKeepResolution.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("KeepFramerate", comboKeepFramerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+                tmpKey.SetValue("KeepResolution", comboKeepResolution.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
 
-                tmpKey.SetValue("Path", (string)TextboxConvertPath.Text);
+                tmpKey.SetValue("Path", TextboxConvertPath.Text);
                 tmpKey.Close();
             }
         }
@@ -150,28 +150,28 @@ namespace VideoMizer2
         {
             string stdRegKey = mainWindow.g_sAppRegKey + "\\Format";
             RegistryKey tmpKey = Registry.CurrentUser.CreateSubKey(stdRegKey);
-            tmpKey.SetValue("AutoFormat", (int)BoolToInt((bool)this.checkAutoFormat.IsChecked), Microsoft.Win32.RegistryValueKind.DWord);
-            tmpKey.SetValue("Profile", (int)comboProfile.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-            tmpKey.SetValue("In2Out", (int)comboIn2Out.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("AutoFormat", BoolToInt((bool)this.checkAutoFormat.IsChecked), Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("Profile", comboProfile.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("In2Out", comboIn2Out.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
 
             tmpKey.SetValue("ConvertQuality", convertQualitySlider.Value, Microsoft.Win32.RegistryValueKind.DWord);
-            tmpKey.SetValue("AspectRatio", (int)comboAspectRatio.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-            tmpKey.SetValue("Resolution", (int)comboScreensize.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("AspectRatio", comboAspectRatio.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("Resolution", comboScreensize.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
             tmpKey.SetValue("VideoBitrate", videorateSlider.Value, Microsoft.Win32.RegistryValueKind.DWord);
-            tmpKey.SetValue("Framerate", (int)comboFramerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-            tmpKey.SetValue("StretchMode", (int)comboStretch.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-            tmpKey.SetValue("ResizeMode", (int)comboResizeMode.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("Framerate", comboFramerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("StretchMode", comboStretch.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("ResizeMode", comboResizeMode.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
 
-            tmpKey.SetValue("Channels", (int)comboChannels.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-            tmpKey.SetValue("AudioBitrate", (int)comboAudioBitrate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-            tmpKey.SetValue("Samplerate", (int)comboSamplerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("Channels", comboChannels.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("AudioBitrate", comboAudioBitrate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("Samplerate", comboSamplerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
 
-            tmpKey.SetValue("KeepFramerate", (int)comboKeepFramerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
-            tmpKey.SetValue("KeepResolution", (int)comboKeepResolution.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("KeepFramerate", comboKeepFramerate.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
+            tmpKey.SetValue("KeepResolution", comboKeepResolution.SelectedIndex, Microsoft.Win32.RegistryValueKind.DWord);
 
             // The split size is not stored here. It returns to None whenever the profile is
             // synced.
-            tmpKey.SetValue("Path", (string)TextboxConvertPath.Text);
+            tmpKey.SetValue("Path", TextboxConvertPath.Text);
             tmpKey.Close();
         }
 
@@ -666,7 +666,7 @@ namespace VideoMizer2
 
             // The preview profile path comes from the settings control, not from either combo
             // here.
-            string stCurProfile = (string)mainWindow.ucSettings.sPreviewProfileLink;
+            string stCurProfile = mainWindow.ucSettings.sPreviewProfileLink;
             xmlPreviewProfile.Load(stCurProfile);
             XmlElement xmlIn2OutProfileRoot = xmlPreviewProfile.DocumentElement;
 

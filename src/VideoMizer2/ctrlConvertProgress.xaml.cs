@@ -177,12 +177,12 @@ namespace VideoMizer2
             if (mainWindow.ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_FILE)
             {
                 // A preview uses only the item currently loaded in the editor, not the selection.
-                VideoFileListData.VideoFileListItem curitem = (VideoFileListData.VideoFileListItem)mainWindow.ucConvertVideo.curLoadedVideoItem;
+                VideoFileListData.VideoFileListItem curitem = mainWindow.ucConvertVideo.curLoadedVideoItem;
                 ConvertFileList(curitem);
             }
             if (mainWindow.ucConvertVideo.eSourceType == ctrlConvertVideo.eSOURCE_TYPE.SOURCE_TYPE_DVD)
             {
-                VideoDVDListData.VideoDVDListItem curitem = (VideoDVDListData.VideoDVDListItem)mainWindow.ucConvertVideo.curLoadedDVDItem;
+                VideoDVDListData.VideoDVDListItem curitem = mainWindow.ucConvertVideo.curLoadedDVDItem;
                 ConvertDVDList(curitem);
             }
         }
@@ -214,7 +214,7 @@ namespace VideoMizer2
                 bConvertCanceled = false;
                 ObservableCollection<VideoFileListData.VideoFileListItem> videoCopy =
                             mainWindow.ucConvertVideo.listViewVideoFiles.ItemsSource as ObservableCollection<VideoFileListData.VideoFileListItem>;
-                VideoFileListData.VideoFileListItem curitem = (VideoFileListData.VideoFileListItem)videoCopy[iCurConvertIndex];
+                VideoFileListData.VideoFileListItem curitem = videoCopy[iCurConvertIndex];
 
                 // A stabilised item starts at pass 1. When the same item comes back after pass 1,
                 // it moves to pass 2.
@@ -369,7 +369,7 @@ namespace VideoMizer2
                 bConvertCanceled = false;
                 ObservableCollection<VideoDVDListData.VideoDVDListItem> videoCopy =
                             mainWindow.ucConvertVideo.listViewVideoDVD.ItemsSource as ObservableCollection<VideoDVDListData.VideoDVDListItem>;
-                VideoDVDListData.VideoDVDListItem curitem = (VideoDVDListData.VideoDVDListItem)videoCopy[iCurConvertIndex];
+                VideoDVDListData.VideoDVDListItem curitem = videoCopy[iCurConvertIndex];
 
                 //check dvd drive
                 FileInfo fiImageFile = new FileInfo(curitem.FileLink);

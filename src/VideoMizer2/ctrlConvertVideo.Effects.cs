@@ -295,7 +295,7 @@ namespace VideoMizer2
                         // EnhancePreview have run. With playerSlider.Maximum 601 this is 60, and
                         // DoWork asks for positions 60, 120 ... 600. The last thumb therefore sits
                         // at Maximum - 1 and none sits at 0.
-                        nTimelineLoaderCurDuration = ((double)(playerSlider.Maximum - 1) / (double)10);
+                        nTimelineLoaderCurDuration = (playerSlider.Maximum - 1) / 10;
 
                         bCancelTimelineLoader = true;
                     }
@@ -304,7 +304,7 @@ namespace VideoMizer2
                         iTimelineLoaderCurThumbIndex = 0;
                         sTimelineLoaderCurFile = sFileResource;
                         iTimelineLoaderTitle = iFileResourceTitle;
-                        nTimelineLoaderCurDuration = ((double)(playerSlider.Maximum - 1) / (double)10);
+                        nTimelineLoaderCurDuration = (playerSlider.Maximum - 1) / 10;
                         
                         bgTimelineLoader.RunWorkerAsync();
                     }
@@ -355,7 +355,7 @@ namespace VideoMizer2
                         iTimelineLoaderCurThumbIndex = 0;
                         sTimelineLoaderCurFile = sFileResource;
                         iTimelineLoaderTitle = iFileResourceTitle;
-                        nTimelineLoaderCurDuration = ((double)(playerSlider.Maximum - 1) / (double)10);
+                        nTimelineLoaderCurDuration = (playerSlider.Maximum - 1) / 10;
 
                         bCancelTimelineLoader = true;
                     }
@@ -364,7 +364,7 @@ namespace VideoMizer2
                         iTimelineLoaderCurThumbIndex = 0;
                         sTimelineLoaderCurFile = sFileResource;
                         iTimelineLoaderTitle = iFileResourceTitle;
-                        nTimelineLoaderCurDuration = ((double)(playerSlider.Maximum - 1) / (double)10);
+                        nTimelineLoaderCurDuration = (playerSlider.Maximum - 1) / 10;
 
                         bgTimelineLoader.RunWorkerAsync();
                     }
@@ -421,43 +421,43 @@ namespace VideoMizer2
 
             if (iTimelineLoaderCurThumbIndex == 0)
             {
-                imgTimline0.Source = ((BitmapSource)e.Result) as ImageSource;
+                imgTimline0.Source = (BitmapSource)e.Result;
             }
             else if (iTimelineLoaderCurThumbIndex == 1)
             {
-                imgTimline1.Source = ((BitmapSource)e.Result) as ImageSource;
+                imgTimline1.Source = (BitmapSource)e.Result;
             }
             else if (iTimelineLoaderCurThumbIndex == 2)
             {
-                imgTimline2.Source = ((BitmapSource)e.Result) as ImageSource;
+                imgTimline2.Source = (BitmapSource)e.Result;
             }
             else if (iTimelineLoaderCurThumbIndex == 3)
             {
-                imgTimline3.Source = ((BitmapSource)e.Result) as ImageSource;
+                imgTimline3.Source = (BitmapSource)e.Result;
             }
             else if (iTimelineLoaderCurThumbIndex == 4)
             {
-                imgTimline4.Source = ((BitmapSource)e.Result) as ImageSource;
+                imgTimline4.Source = (BitmapSource)e.Result;
             }
             else if (iTimelineLoaderCurThumbIndex == 5)
             {
-                imgTimline5.Source = ((BitmapSource)e.Result) as ImageSource;
+                imgTimline5.Source = (BitmapSource)e.Result;
             }
             else if (iTimelineLoaderCurThumbIndex == 6)
             {
-                imgTimline6.Source = ((BitmapSource)e.Result) as ImageSource;
+                imgTimline6.Source = (BitmapSource)e.Result;
             }
             else if (iTimelineLoaderCurThumbIndex == 7)
             {
-                imgTimline7.Source = ((BitmapSource)e.Result) as ImageSource;
+                imgTimline7.Source = (BitmapSource)e.Result;
             }
             else if (iTimelineLoaderCurThumbIndex == 8)
             {
-                imgTimline8.Source = ((BitmapSource)e.Result) as ImageSource;
+                imgTimline8.Source = (BitmapSource)e.Result;
             }
             else if (iTimelineLoaderCurThumbIndex == 9)
             {
-                imgTimline9.Source = ((BitmapSource)e.Result) as ImageSource;
+                imgTimline9.Source = (BitmapSource)e.Result;
             }
 
             // Each completion starts the next thumbnail, so only one worker runs at a time. The
@@ -814,7 +814,7 @@ namespace VideoMizer2
                     {
                         curLoadedVideoItem.UseOptimize = holderOptimize.bUseOptimize;
                         curLoadedVideoItem.AutoOptimize = holderOptimize.bAutoOptimize;
-                        curLoadedVideoItem.OptimizeValue = (int)(holderOptimize.iOptimizeValue);
+                        curLoadedVideoItem.OptimizeValue = holderOptimize.iOptimizeValue;
 
                         curLoadedVideoItem.AutoColor = holderOptimize.bAutoColor;
                         curLoadedVideoItem.HDR = holderOptimize.bHDR;
@@ -842,7 +842,7 @@ namespace VideoMizer2
                     {
                         curLoadedDVDItem.UseOptimize = holderOptimize.bUseOptimize;
                         curLoadedDVDItem.AutoOptimize = holderOptimize.bAutoOptimize;
-                        curLoadedDVDItem.OptimizeValue = (int)(holderOptimize.iOptimizeValue);
+                        curLoadedDVDItem.OptimizeValue = holderOptimize.iOptimizeValue;
 
                         curLoadedDVDItem.AutoColor = holderOptimize.bAutoColor;
                         curLoadedDVDItem.HDR = holderOptimize.bHDR;
@@ -979,7 +979,7 @@ namespace VideoMizer2
                     //---
                     tmpFileItem.UseOptimize = holderOptimize.bUseOptimize;
                     tmpFileItem.AutoOptimize = holderOptimize.bAutoOptimize;
-                    tmpFileItem.OptimizeValue = (int)(holderOptimize.iOptimizeValue);
+                    tmpFileItem.OptimizeValue = holderOptimize.iOptimizeValue;
 
                     tmpFileItem.AutoColor = holderOptimize.bAutoColor;
                     tmpFileItem.HDR = holderOptimize.bHDR;
@@ -1007,7 +1007,7 @@ namespace VideoMizer2
                     //---
                     tmpFileItem.UseOptimize = holderOptimize.bUseOptimize;
                     tmpFileItem.AutoOptimize = holderOptimize.bAutoOptimize;
-                    tmpFileItem.OptimizeValue = (int)(holderOptimize.iOptimizeValue);
+                    tmpFileItem.OptimizeValue = holderOptimize.iOptimizeValue;
 
                     tmpFileItem.AutoColor = holderOptimize.bAutoColor;
                     tmpFileItem.HDR = holderOptimize.bHDR;

@@ -664,7 +664,7 @@ namespace VideoMizer2
 				double ar = 0;
 				// Floating division does not throw. A zero height gives Infinity or NaN, which
 				// falls through to "-".
-				try { ar = (double)mediaReveal.iWidth / (double)mediaReveal.iHeight; }
+				try { ar = mediaReveal.iWidth / (double)mediaReveal.iHeight; }
 				catch { }
 
 				// For example, 640x480 gives 1.333 (4:3), 1920x1080 gives 1.778 (16:9), and

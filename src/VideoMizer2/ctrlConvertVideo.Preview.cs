@@ -467,10 +467,10 @@ namespace VideoMizer2
                         // wrapped, so 100 hours prints as "100". A negative position leaves the
                         // text empty.
                         int ss = (int)dStartPosition;
-                        int mi = (int)ss / 60;
-                        ss = (int)ss % 60;
-                        int hh = (int)mi / 60;
-                        mi = (int)mi % 60;
+                        int mi = ss / 60;
+                        ss = ss % 60;
+                        int hh = mi / 60;
+                        mi = mi % 60;
                         string shh = hh.ToString("D2");
                         string smi = mi.ToString("D2");
                         string sss = ss.ToString("D2");
@@ -479,10 +479,10 @@ namespace VideoMizer2
                     if (dStopPosition >= 0)
                     {
                         int ss = (int)dStopPosition;
-                        int mi = (int)ss / 60;
-                        ss = (int)ss % 60;
-                        int hh = (int)mi / 60;
-                        mi = (int)mi % 60;
+                        int mi = ss / 60;
+                        ss = ss % 60;
+                        int hh = mi / 60;
+                        mi = mi % 60;
                         string shh = hh.ToString("D2");
                         string smi = mi.ToString("D2");
                         string sss = ss.ToString("D2");
@@ -513,10 +513,10 @@ namespace VideoMizer2
                     if (dStartPosition >= 0)
                     {
                         int ss = (int)dStartPosition;
-                        int mi = (int)ss / 60;
-                        ss = (int)ss % 60;
-                        int hh = (int)mi / 60;
-                        mi = (int)mi % 60;
+                        int mi = ss / 60;
+                        ss = ss % 60;
+                        int hh = mi / 60;
+                        mi = mi % 60;
                         string shh = hh.ToString("D2");
                         string smi = mi.ToString("D2");
                         string sss = ss.ToString("D2");
@@ -525,10 +525,10 @@ namespace VideoMizer2
                     if (dStopPosition >= 0)
                     {
                         int ss = (int)dStopPosition;
-                        int mi = (int)ss / 60;
-                        ss = (int)ss % 60;
-                        int hh = (int)mi / 60;
-                        mi = (int)mi % 60;
+                        int mi = ss / 60;
+                        ss = ss % 60;
+                        int hh = mi / 60;
+                        mi = mi % 60;
                         string shh = hh.ToString("D2");
                         string smi = mi.ToString("D2");
                         string sss = ss.ToString("D2");
