@@ -587,7 +587,7 @@ namespace VideoMizer2
             {
                 // Uses three decimals in the current culture's number format, e.g. 25 becomes
                 // "25.000 fps", with a comma separator in cultures that use one.
-                sFramerate = String.Format("{0:F3}", d); ;
+                sFramerate = String.Format("{0:F3}", d);
                 sFramerate = sFramerate + " fps";
             }
 

@@ -889,17 +889,17 @@ namespace VideoMizer2
 
         public double GetCurrentDuration()
         {
-            double lBookMark = 0.0;
+            double dDuration = 0.0;
             try
             {
                 // Like GetCurrentPosistion, this returns 0.0 if there is no player or the call
                 // fails.
-                oPlayer.GetPlayDuration(out lBookMark);
+                oPlayer.GetPlayDuration(out dDuration);
             }
             catch
             {
             }
-            return lBookMark;
+            return dDuration;
         }
 
         public void PlayerMute(int mute)

@@ -101,13 +101,13 @@ namespace VideoMizer2
                 videorateSlider.Value = (int)tmpKey.GetValue("VideoBitrate");
                 comboFramerate.SelectedIndex = (int)tmpKey.GetValue("Framerate");
                 comboStretch.SelectedIndex = (int)tmpKey.GetValue("StretchMode");
-                comboResizeMode.SelectedIndex = (int)tmpKey.GetValue("ResizeMode"); ;
+                comboResizeMode.SelectedIndex = (int)tmpKey.GetValue("ResizeMode");
 
                 comboChannels.SelectedIndex = (int)tmpKey.GetValue("Channels");
                 comboAudioBitrate.SelectedIndex = (int)tmpKey.GetValue("AudioBitrate");
                 comboSamplerate.SelectedIndex = (int)tmpKey.GetValue("Samplerate");
 
-                comboKeepFramerate.SelectedIndex = (int)tmpKey.GetValue("KeepFramerate"); ;
+                comboKeepFramerate.SelectedIndex = (int)tmpKey.GetValue("KeepFramerate");
                 comboKeepResolution.SelectedIndex = (int)tmpKey.GetValue("KeepResolution");
 
                 TextboxConvertPath.Text = (string)tmpKey.GetValue("Path");
@@ -395,7 +395,7 @@ namespace VideoMizer2
             comboResizeMode.SelectedIndex = 0;
             comboStretch.SelectedIndex = 1;
 
-            comboKeepResolution.SelectedIndex = 1; ;
+            comboKeepResolution.SelectedIndex = 1;
             comboKeepFramerate.SelectedIndex = 1;
 
             comboSplitSize.SelectedIndex = 0;

@@ -203,7 +203,7 @@ namespace VideoMizer2
             ctrlOriginalPlayer.SetCurrentPosistion(dPos);
 
             int fileDur = (int)(ctrlPreviewPlayer.GetCurrentDuration());
-            int fileScreenshot = (int)(mainWindow.ucSettings.sliderScreenshot.Value); ;
+            int fileScreenshot = (int)(mainWindow.ucSettings.sliderScreenshot.Value);
             // sliderScreenshot is the interval in seconds between frames, and fileStep is how many
             // intervals fit. A duration of 125 with an interval of 30 gives 4 frames at 30, 60, 90
             // and 120. A duration shorter than the interval gives no frames.
