@@ -1,24 +1,5 @@
-#pragma warning disable 1591
-
 namespace VideoMizer2 {
-    using System;
-    using System.Windows.Controls.Primitives;
-    using System.Windows;
-    using System.Windows.Automation;
-    using System.Windows.Controls;
-    using System.Windows.Ink;
-    using System.Windows.Input;
-    using System.Windows.Media.Animation;
-    using System.Windows.Media.Effects;
-    using System.Windows.Media.TextFormatting;
-    using System.Windows.Shell;
-    using System.Windows.Shapes;
-    
-    
-    /// <summary>
-    /// ctrlConvertVideo
-    /// </summary>
-    public partial class ctrlConvertVideo : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector, System.Windows.Markup.IStyleConnector {
+    public partial class ctrlConvertVideo : System.Windows.Controls.UserControl {
         /// <summary>
         /// Runs the intro timer once, the first time this control is shown. IsVisibleChanged is a
         /// plain CLR event, so it is attached with += in Connect (case 1) rather than through a
@@ -56,5 +37,3 @@ namespace VideoMizer2 {
         }
     }
 }
-
-#pragma warning restore 1591
