@@ -195,32 +195,32 @@ namespace VideoMizer2
             }
             else if (minutes >= 60 && minutes < 120)
             {
-                string sTemp1 = "";
-                string sTemp2 = "";
+                string sMinutes = "";
+                string sHours = "";
                 try
                 {
-                    sTemp1 = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_MINUTES").InnerText;
-                    sTemp2 = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_HOUR").InnerText;
+                    sMinutes = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_MINUTES").InnerText;
+                    sHours = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_HOUR").InnerText;
                 }
                 catch { }
                 // Example: 75 gives hour 1 and 15 remaining minutes.
                 int hour = minutes / 60;
                 minutes = minutes - (hour * 60);
-                ucConvertVideo.txtStatisticRuntime.Text = hour.ToString() + " " + sTemp2 + ", " + minutes.ToString() + " " + sTemp1;
+                ucConvertVideo.txtStatisticRuntime.Text = hour.ToString() + " " + sHours + ", " + minutes.ToString() + " " + sMinutes;
             }
             else if (minutes >= 120)
             {
-                string sTemp1 = "";
-                string sTemp2 = "";
+                string sMinutes = "";
+                string sHours = "";
                 try
                 {
-                    sTemp1 = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_MINUTES").InnerText;
-                    sTemp2 = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_HOURS").InnerText;
+                    sMinutes = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_MINUTES").InnerText;
+                    sHours = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_HOURS").InnerText;
                 }
                 catch { }
                 int hour = minutes / 60;
                 minutes = minutes - (hour * 60);
-                ucConvertVideo.txtStatisticRuntime.Text = hour.ToString() + " " + sTemp2 + ", " + minutes.ToString() + " " + sTemp1;
+                ucConvertVideo.txtStatisticRuntime.Text = hour.ToString() + " " + sHours + ", " + minutes.ToString() + " " + sMinutes;
             }
             else
             {
@@ -253,31 +253,31 @@ namespace VideoMizer2
             }
             else if (clipduration >= 60 && clipduration < 120)
             {
-                string sTemp1 = "";
-                string sTemp2 = "";
+                string sMinutes = "";
+                string sHours = "";
                 try
                 {
-                    sTemp1 = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_MINUTES").InnerText;
-                    sTemp2 = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_HOUR").InnerText;
+                    sMinutes = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_MINUTES").InnerText;
+                    sHours = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_HOUR").InnerText;
                 }
                 catch { }
                 int hour = clipduration / 60;
                 clipduration = clipduration - (hour * 60);
-                ucConvertVideo.txtStatisticDuration.Text = hour.ToString() + " " + sTemp2 + ", " + clipduration.ToString() + " " + sTemp1;
+                ucConvertVideo.txtStatisticDuration.Text = hour.ToString() + " " + sHours + ", " + clipduration.ToString() + " " + sMinutes;
             }
             else if (clipduration >= 120)
             {
-                string sTemp1 = "";
-                string sTemp2 = "";
+                string sMinutes = "";
+                string sHours = "";
                 try
                 {
-                    sTemp1 = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_MINUTES").InnerText;
-                    sTemp2 = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_HOURS").InnerText;
+                    sMinutes = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_MINUTES").InnerText;
+                    sHours = g_xmlLangRoot.SelectSingleNode("/Resources/IDS_DLG_T0_HOURS").InnerText;
                 }
                 catch { }
                 int hour = clipduration / 60;
                 clipduration = clipduration - (hour * 60);
-                ucConvertVideo.txtStatisticDuration.Text = hour.ToString() + " " + sTemp2 + ", " + clipduration.ToString() + " " + sTemp1;
+                ucConvertVideo.txtStatisticDuration.Text = hour.ToString() + " " + sHours + ", " + clipduration.ToString() + " " + sMinutes;
             }
             else
             {
