@@ -247,7 +247,7 @@ namespace VideoMizer2
                 // Step 3 ... create filters and add them to the processor
                 toManager.CreateFilter(HDX4MediaConverter2.EBEProcessingFilterType.epftPictureEnhancer, out toFilter);
                 // Get the filters name and description
-                tsFilterName = null; tsFilterDescription = null; toFilterType = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                tsFilterName = null; tsFilterDescription = null; toFilterType = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                 toFilter.GetDescription(out tsFilterName, out tsFilterDescription, out toFilterType);
 
                 // Create a new zones settings manager, this manager allows us defining zones on
@@ -260,7 +260,7 @@ namespace VideoMizer2
 
                 // Singe here we are using default values, we do not need to retrieve the filters ID !!
                 // If not we could use this caps for the filter .... 
-                toFilterID = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                toFilterID = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                 toSettings.GetID(out toFilterID);
 
                 // Cast to the filter settings we are interested in and just modify the settings 
@@ -304,7 +304,7 @@ namespace VideoMizer2
                     toManager.CreateFilter(HDX4MediaConverter2.EBEProcessingFilterType.epftPictureStabilisator, out toFilter2);
 
                     // Get the filters name and description
-                    tsFilterName = null; tsFilterDescription = null; toFilterType = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                    tsFilterName = null; tsFilterDescription = null; toFilterType = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                     toFilter2.GetDescription(out tsFilterName, out tsFilterDescription, out toFilterType);
 
                     // Create and Get the Settings Zones
@@ -315,7 +315,7 @@ namespace VideoMizer2
                     HDX4MediaConverter2.IHDX4MediaConverterFiltersSettings toSettings2 = null;
                     toZones2.AddZone(0, 0, out toSettings2);
 
-                    HDX4MediaConverter2.EBEProcessingFilterType toFilterID2 = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                    HDX4MediaConverter2.EBEProcessingFilterType toFilterID2 = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                     toSettings2.GetID(out toFilterID2);
 
                    
@@ -351,7 +351,7 @@ namespace VideoMizer2
                     toManager.CreateFilter(HDX4MediaConverter2.EBEProcessingFilterType.epftPictureRotator, out toFilter3);
 
                     // Get the filters name and description
-                    tsFilterName = null; tsFilterDescription = null; toFilterType = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                    tsFilterName = null; tsFilterDescription = null; toFilterType = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                     toFilter3.GetDescription(out tsFilterName, out tsFilterDescription, out toFilterType);
 
                     // Create and Get the Settings Zones
@@ -362,7 +362,7 @@ namespace VideoMizer2
                     HDX4MediaConverter2.IHDX4MediaConverterFiltersSettings toSettings3 = null;
                     toZones3.AddZone(0, 0, out toSettings3);
 
-                    HDX4MediaConverter2.EBEProcessingFilterType toFilterID3 = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                    HDX4MediaConverter2.EBEProcessingFilterType toFilterID3 = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                     toSettings3.GetID(out toFilterID3);
 
                     
@@ -487,7 +487,7 @@ namespace VideoMizer2
                 // Part 3 ... create filters and add them to the processor
                 toManager.CreateFilter(HDX4MediaConverter2.EBEProcessingFilterType.epftPictureEnhancer, out toFilter);
                 // Get the filters name and description
-                tsFilterName = null; tsFilterDescription = null; toFilterType = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                tsFilterName = null; tsFilterDescription = null; toFilterType = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                 toFilter.GetDescription(out tsFilterName, out tsFilterDescription, out toFilterType);
                 // Create a new zones settings manager, this manager allows us defining zones on
                 // a frame which are treated with non-default filter settings. 
@@ -497,7 +497,7 @@ namespace VideoMizer2
                 toZones.AddZone(0, 0, out toSettings);
                 // Singe here we are using default values, we do not need to retrieve the filters ID !!
                 // If not we could use this caps for the filter .... 
-                toFilterID = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                toFilterID = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                 toSettings.GetID(out toFilterID);
                 // Cast to the filter settings we are interested in and just modify the settings 
                 // Note: This code does not cast a generic filter settings manager. Arguing such a filter
@@ -531,7 +531,7 @@ namespace VideoMizer2
                     toManager.CreateFilter(HDX4MediaConverter2.EBEProcessingFilterType.epftPictureStabilisator, out toFilter2);
 
                     // Get the filters name and description
-                    tsFilterName = null; tsFilterDescription = null; toFilterType = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                    tsFilterName = null; tsFilterDescription = null; toFilterType = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                     toFilter2.GetDescription(out tsFilterName, out tsFilterDescription, out toFilterType);
 
                     // Create and Get the Settings Zones
@@ -542,7 +542,7 @@ namespace VideoMizer2
                     HDX4MediaConverter2.IHDX4MediaConverterFiltersSettings toSettings2 = null;
                     toZones2.AddZone(0, 0, out toSettings2);
 
-                    HDX4MediaConverter2.EBEProcessingFilterType toFilterID2 = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                    HDX4MediaConverter2.EBEProcessingFilterType toFilterID2 = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                     toSettings2.GetID(out toFilterID2);
 
 
@@ -575,7 +575,7 @@ namespace VideoMizer2
                     toManager.CreateFilter(HDX4MediaConverter2.EBEProcessingFilterType.epftPictureRotator, out toFilter3);
 
                     // Get the filters name and description
-                    tsFilterName = null; tsFilterDescription = null; toFilterType = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                    tsFilterName = null; tsFilterDescription = null; toFilterType = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                     toFilter3.GetDescription(out tsFilterName, out tsFilterDescription, out toFilterType);
 
                     // Create and Get the Settings Zones
@@ -586,7 +586,7 @@ namespace VideoMizer2
                     HDX4MediaConverter2.IHDX4MediaConverterFiltersSettings toSettings3 = null;
                     toZones3.AddZone(0, 0, out toSettings3);
 
-                    HDX4MediaConverter2.EBEProcessingFilterType toFilterID3 = (HDX4MediaConverter2.EBEProcessingFilterType)(-1);
+                    HDX4MediaConverter2.EBEProcessingFilterType toFilterID3 = HDX4MediaConverter2.EBEProcessingFilterType.ebpfUnknown;
                     toSettings3.GetID(out toFilterID3);
 
 
